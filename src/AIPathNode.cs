@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class AIPathNode : Prop
+{
+    public override void Reset () {
+		//nothing
+    }
+}

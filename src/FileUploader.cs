@@ -1,0 +1,26 @@
+using System.Net;
+using UnityEngine;
+
+public class FileUploader : MonoBehaviour {
+
+	public enum UploadStatus { failed, succeeded }
+	public static UploadStatus uploadStatus;
+
+	public static void UploadFile(string filename, byte[] encodedBytes)
+	{
+		uploadStatus = UploadStatus.succeeded;
+
+		var url = "http://level-uploads.example/" + filename;
+		try
+		{
+			var response = new WebClient().UploadData(url, "PUT", encodedBytes);
+
+		}
+		catch (WebException ex)
+		{
+			uploadStatus = UploadStatus.failed;
+			MessageMenu.DisplayMessage("UPLOAD FAILED with message:: " + ex.Message.ToString() + " :: Will try again later", 2);
+		}
+		
+	}
+}

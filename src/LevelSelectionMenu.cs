@@ -1,0 +1,45 @@
+using UnityEngine;
+
+public class LevelSelectionMenu : MonoBehaviour {
+
+	private float listWidth;
+	private float listHeight;
+
+	private float wPadding;
+	private float hPadding;
+
+	public int gridWidth;
+	private int gridHeight;
+
+	public string[] levelList = new string[0];
+
+	void Start()
+	{
+		listWidth = Screen.width * 0.8f;
+		listHeight = Screen.height * 0.8f;
+
+		wPadding = Screen.width * 0.1f;
+		hPadding = Screen.height * 0.2f;
+
+		float height = levelList.Length;
+		float wide = gridWidth;
+
+		gridHeight = Mathf.CeilToInt (height / wide);
+	}
+
+	// Returns an empty string if nothing chosen, else returns the level file name
+	public string DisplayLevels ()
+	{
+		// Loop through the buttons
+		for (int i = 0; i < levelList.Length; i++)
+		{
+			// Make a grid of buttons
+			if (GUI.Button (new Rect (i % gridWidth * (listWidth / gridWidth) + wPadding, i / gridWidth * (listHeight / gridHeight) + hPadding, listWidth / gridWidth, listHeight / gridHeight), levelList[i]))
+			{
+				return levelList[i] + ".txt";
+			}
+		}
+
+		return string.Empty;
+	}
+}

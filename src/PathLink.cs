@@ -1,0 +1,47 @@
+using UnityEngine;
+
+public class PathLink : Prop
+{
+    public Prop start;
+    public Prop end;
+
+    public LineRenderer line;
+
+    public void Initialize(Prop start, Prop end)
+    {
+        this.start = start;
+        this.end = end;
+    }
+
+    public void UpdateLink()
+    {
+        if (start == null || end == null)
+        {
+            PathNodeLineManager.RemovePathLink(this);
+            Level.DeletePropCurrentLevel(this);
+            return;
+        }
+
+        line.SetPosition(0,start.transform.position);
+        line.SetPosition(1,end.transform.position);
+    }
+
+    public override void SetParameters(string[] data)
+    {
+        char ch = LevelSave.propIDIdentifier;
+        start = Level.GetPropByPropIDCurrentLevel(int.Parse(data[0].TrimStart(new char[] { ch })));
+        end = Level.GetPropByPropIDCurrentLevel(int.Parse(data[1].TrimStart(new char[] { ch })));
+
+        PathNodeLineManager.AddPathLink(this);
+    }
+
+    public override void Reset () {
+		//nothing
+    }
+
+    public override string GetInfo()
+    {
+        char ch = LevelSave.paramSepChar;
+        return base.GetInfo() + ch + LevelSave.propIDIdentifier + start.propID + ch + LevelSave.propIDIdentifier + end.propID;
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SignInnerCorner : Sign
+{
+    void Start()
+    {
+        canRotate = true;
+    }
+
+    public override void Reset() { }
+}
