@@ -7,7 +7,11 @@ public enum Events
     LevelFinished,
     LevelFailed,
     PuzzleEntered,
-    PuzzleExit
+    PuzzleExit,
+    LevelEntered,
+    LevelExited,
+    SurveyFinished,
+    FPSDrop
 };
 
 public class EventManager : MonoBehaviour

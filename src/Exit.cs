@@ -1,5 +1,4 @@
 using UnityEngine;
-using Achievements;
 
 public class Exit : Prop
 {

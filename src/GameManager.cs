@@ -199,7 +199,7 @@ public class GameManager : MonoBehaviour
 				}
 				else if (currentGameState == GameState.failedLevel)
 				{
-					Level.SoftResetActionPropsCurrentLevel();
+					Level.SoftResetActionPropsCurrentLevel(new int[0]);
 					DynamicObject.CommitRecordedDeltas();
 					Level.ActivateCreatedPropsCurrentLevel();
 					ResetPlayer ();

@@ -842,7 +842,7 @@ public class Level
 			{
 				DOCollisionLookup.Add(dO.myCollider[col].gameObject.GetInstanceID(), dO);
 			}
-			if (dO.updateMode == DynamicObject.UpdateMode.updateAndCollide)
+			if (dO.updateMode == DynamicObject.UpdateMode.updateAndMove)
 			{
 				System.Array.Resize(ref DOCollisionList, DOCollisionList.Length + 1);
 				DOCollisionList[DOCollisionList.Length - 1] = dO;

@@ -85,7 +85,7 @@ public class LinkPuzzle : Link
 				{
 					float dot = Utilities.DotProduct( usedLinks[i].portalA.GetOpenDirection, ( usedLinks[i].portalA.node.position - usedLinks[i].portalB.node.position ).normalized );
 
-					if ( usedLinks[i].portalA.GetPortalMode() == PortalMode.linking &&
+					if ( usedLinks[i].portalA.GetPortalMode() == Portal.PortalMode.normal &&
 						( usedLinks[i].portalA.GetType() == typeof( DoorPortal ) && dot < DOT_BREAK_THRESHOLD ||
 						 usedLinks[i].portalA.GetType() == typeof( VerticalPortal ) && dot < DOT_BREAK_THRESHOLD ||
 						 Vector2.Distance( usedLinks[i].portalA.node.position, usedLinks[i].portalB.node.position ) > maxLinkDistance ) )
@@ -121,7 +121,7 @@ public class LinkPuzzle : Link
 
 	private static void CreateLink( Portal portalA, Portal portalB, bool breakable, LinkMode linkMode )
 	{
-		GameObject linkObj = Level.CreateProp( portalB.GetLevel(), "Link", Vector3.zero ).gameObject;
+		GameObject linkObj = Level.CreateProp( portalB.GetLevel(), "Link", Vector3.zero, portalB.signGroupID ).gameObject;
 		LinkPuzzle link = linkObj.GetComponent<LinkPuzzle>();
 		if ( linkMode == LinkMode.preConnected )
 			preLinks = Utilities.AddElementToArray( preLinks, link );
@@ -144,7 +144,7 @@ public class LinkPuzzle : Link
 
 	private static LinkPuzzle CreateLink( ref Transform pointA, ref Transform pointB, Vector3 breakDirection, bool breakable )
 	{
-		GameObject linkObj = Level.CreatePropCurrentLevel( "Link", Vector3.zero ).gameObject;
+		GameObject linkObj = Level.CreatePropCurrentLevel( "Link", Vector3.zero, Level.GetCurrentSignGroupID() ).gameObject;
 		LinkPuzzle link = linkObj.GetComponent<LinkPuzzle>();
 		usedLinks = Utilities.AddElementToArray( usedLinks, link );
 

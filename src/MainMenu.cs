@@ -1,5 +1,4 @@
 using UnityEngine;
-using MathExtension;
 using UnityEngine.SceneManagement;
 
 public class MainMenu : MonoBehaviour

@@ -238,7 +238,7 @@ public class SignGroup : MonoBehaviour
             if (prop.GetType().BaseType == typeof(Portal))
             {
                 Portal p = (Portal)prop;
-                if (p.GetPortalMode() == PortalMode.normal)
+                if (p.GetPortalMode() == Portal.PortalMode.normal)
                     normalPortals = Utilities.AddElementToArray(normalPortals, p);
                 portals = Utilities.AddElementToArray(portals, p);
                 signPieces = Utilities.AddElementToArray(signPieces, (Sign)prop);
@@ -280,7 +280,7 @@ public class SignGroup : MonoBehaviour
                 if (prop.GetType().BaseType == typeof(Portal))
                 {
                     Portal p = (Portal)prop;
-                    if (p.GetPortalMode() == PortalMode.normal)
+                    if (p.GetPortalMode() == Portal.PortalMode.normal)
                         normalPortals = Utilities.RemoveElement(normalPortals, p);
                     portals = Utilities.RemoveElement(portals, p);
                     signPieces = Utilities.RemoveElement(signPieces, (Sign)prop);

@@ -1,0 +1,7 @@
+/// <summary>
+/// What takes part in the fixed-step simulation of play mode.
+/// </summary>
+public interface FixedSim
+{
+    void UpdateSim();
+}
