@@ -368,7 +368,7 @@ namespace UnityEngine
             }
             c.destroyed = true;
             if (!(c is Transform))
-                c.gameObject.components.Remove(c);
+                c.gameObject.components.RemoveAll(x => ReferenceEquals(x, c));
         }
 
         internal static void RequestSceneLoad(string name)

@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -191,6 +192,7 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             Component c = (Component)Activator.CreateInstance(componentType, true);
+            SerializedDefaults(c);
             AddComponentInternal(c);
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type t in new[] { req.m_Type0, req.m_Type1 })
@@ -198,6 +200,27 @@ namespace UnityEngine
                         AddComponent(t);
             Engine.OnComponentAdded(c);
             return c;
+        }
+
+        /// <summary>As Unity's serialization does, a serialized string, array, list or serializable class field is never null.</summary>
+        static void SerializedDefaults(object target)
+        {
+            for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || f.IsInitOnly || f.IsNotSerialized || f.GetValue(target) != null)
+                        continue;
+                    Type ft = f.FieldType;
+                    if (ft == typeof(string))
+                        f.SetValue(target, string.Empty);
+                    else if (ft.IsArray && ft.GetArrayRank() == 1 && !ft.GetElementType().IsArray)
+                        f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                        f.SetValue(target, Activator.CreateInstance(ft));
+                    else if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                             && (ft.IsSerializable || ft == typeof(AnimationCurve)) && ft.GetConstructor(Type.EmptyTypes) != null)
+                        f.SetValue(target, Activator.CreateInstance(ft));
+                }
         }
 
         void AddComponentInternal(Component c)
