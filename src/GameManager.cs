@@ -83,6 +83,7 @@ public class GameManager : MonoBehaviour
 				GameObject callie = (GameObject)Instantiate (Resources.Load <GameObject> ("PlayMode"));
 				instance = callie.GetComponentInChildren <GameManager>();
 				DontDestroyOnLoad (callie);
+				currentSession = new Session();
 				
 				if (gameMode == GameMode.play)
 				{

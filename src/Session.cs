@@ -233,7 +233,7 @@ public class Session {
         document.AppendChild(xmlDeclarationNode);
 
         currentLevelSessionFileName = path + SystemInfo.deviceUniqueIdentifier + "_GameSession_" + DateTime.Now.ToString(dateTimeFormat) + ".xml";
-        document.Save(currentLevelSessionFileName);
+        File.WriteAllText(currentLevelSessionFileName, document.OuterXml); // .NET refuses to Save a document without a root element
 
         using (StreamWriter sw = File.AppendText(currentLevelSessionFileName)) {
             sw.Write("<Session>");

@@ -335,7 +335,7 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 DestroyGameObject(go);
-                go.transform.parentInternal?.children.Remove(go.transform);
+                go.transform.parentInternal?.children.RemoveAll(x => ReferenceEquals(x, go.transform));
                 go.transform.parentInternal = null;
             }
             else if (obj is Transform t)
@@ -351,7 +351,7 @@ namespace UnityEngine
             foreach (Component c in go.components.ToArray())
                 DestroyComponent(c);
             go.destroyed = true;
-            objects.Remove(go);
+            objects.RemoveAll(x => ReferenceEquals(x, go));
         }
 
         static void DestroyComponent(Component c)

@@ -393,7 +393,7 @@ namespace UnityEngine
             Vector3 worldScale = lossyScale;
             bool wasActive = gameObject.activeInHierarchy;
             if (parentInternal != null)
-                parentInternal.children.Remove(this);
+                parentInternal.children.RemoveAll(x => ReferenceEquals(x, this));
             parentInternal = newParent;
             if (newParent != null)
             {

@@ -139,9 +139,26 @@ namespace UnityEngine
             }
         }
 
-        internal virtual Shape2D WorldShape()
+        // The shape in world space, from one walk up the hierarchy: the offset's world position (the
+        // centre), the transform's position (its z is the depth), rotation and lossy scale.
+        internal Shape2D WorldShape()
         {
-            return new Shape2D { center = transform.TransformPoint(offset), z = transform.position.z };
+            Vector3 c = offset, o = Vector3.zero, s = Vector3.one;
+            Quaternion r = Quaternion.identity;
+            for (Transform t = transform; t != null; t = t.parentInternal)
+            {
+                c = t.localPosition + t.localRotation * Vector3.Scale(t.localScale, c);
+                o = t.localPosition + t.localRotation * Vector3.Scale(t.localScale, o);
+                r = t.localRotation * r;
+                s = Vector3.Scale(t.localScale, s);
+            }
+            Shape2D shape = new Shape2D { center = c, z = o.z };
+            Extents(ref shape, r, s);
+            return shape;
+        }
+
+        internal virtual void Extents(ref Shape2D shape, Quaternion rotation, Vector3 scale)
+        {
         }
     }
 
@@ -150,20 +167,11 @@ namespace UnityEngine
         public Vector2 size { get; set; } = new Vector2(1f, 1f);
 
         // The box around the rotated, scaled box: exact for turns by multiples of 90 degrees.
-        internal override Shape2D WorldShape()
+        internal override void Extents(ref Shape2D shape, Quaternion rotation, Vector3 scale)
         {
-            Transform t = transform;
-            Vector3 scale = t.lossyScale;
-            Quaternion r = t.rotation;
-            Vector3 right = r * Vector3.right, up = r * Vector3.up;
+            Vector3 right = rotation * Vector3.right, up = rotation * Vector3.up;
             float ex = Math.Abs(scale.x) * size.x * 0.5f, ey = Math.Abs(scale.y) * size.y * 0.5f;
-            Vector3 position = t.position;
-            return new Shape2D
-            {
-                center = t.TransformPoint(offset),
-                extents = new Vector2(Snap(right.x) * ex + Snap(up.x) * ey, Snap(right.y) * ex + Snap(up.y) * ey),
-                z = position.z
-            };
+            shape.extents = new Vector2(Snap(right.x) * ex + Snap(up.x) * ey, Snap(right.y) * ex + Snap(up.y) * ey);
         }
 
         // |c| with the rounding noise of quarter turns removed.
@@ -178,12 +186,11 @@ namespace UnityEngine
     {
         public float radius { get; set; } = 0.5f;
 
-        internal override Shape2D WorldShape()
+        internal override void Extents(ref Shape2D shape, Quaternion rotation, Vector3 scale)
         {
-            Transform t = transform;
-            Vector3 scale = t.lossyScale;
-            float r = radius * Math.Max(Math.Abs(scale.x), Math.Abs(scale.y));
-            return new Shape2D { center = t.TransformPoint(offset), extents = new Vector2(r, r), radius = r, isCircle = true, z = t.position.z };
+            shape.radius = radius * Math.Max(Math.Abs(scale.x), Math.Abs(scale.y));
+            shape.extents = new Vector2(shape.radius, shape.radius);
+            shape.isCircle = true;
         }
     }
 
@@ -304,7 +311,7 @@ namespace UnityEngine
         static bool Passes(Collider2D c, int layerMask, float minDepth, float maxDepth, out Shape2D shape)
         {
             shape = default(Shape2D);
-            if ((layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && !queriesHitTriggers))
+            if (c.gameObjectInternal == null || (layerMask & (1 << c.gameObjectInternal.layer)) == 0 || (c.isTrigger && !queriesHitTriggers) || !c.Participates)
                 return false;
             shape = c.WorldShape();
             return shape.z >= minDepth && shape.z <= maxDepth;
@@ -319,7 +326,7 @@ namespace UnityEngine
             Vector2 dir = direction.normalized;
             bool still = dir.sqrMagnitude == 0f;
             List<Found> found = new List<Found>();
-            foreach (Collider2D c in Live())
+            foreach (Collider2D c in colliders)
             {
                 if (!Passes(c, layerMask, minDepth, maxDepth, out Shape2D shape))
                     continue;
@@ -369,7 +376,7 @@ namespace UnityEngine
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
         {
             List<Found> found = new List<Found>();
-            foreach (Collider2D c in Live())
+            foreach (Collider2D c in colliders)
             {
                 if (!Passes(c, layerMask, float.NegativeInfinity, float.PositiveInfinity, out Shape2D shape))
                     continue;
@@ -420,28 +427,33 @@ namespace UnityEngine
             List<Collider2D> live = Live();
             Shape2D[] shapes = new Shape2D[live.Count];
             Rigidbody2D[] owners = new Rigidbody2D[live.Count];
+            List<int> triggers = new List<int>();
             for (int i = 0; i < live.Count; i++)
             {
                 shapes[i] = live[i].WorldShape();
                 owners[i] = live[i].attachedRigidbody;
+                if (live[i].isTrigger)
+                    triggers.Add(i);
             }
             Dictionary<long, Contact> now = new Dictionary<long, Contact>();
             List<Contact> entered = new List<Contact>(), stayed = new List<Contact>();
-            for (int i = 0; i < live.Count; i++)
-                for (int j = i + 1; j < live.Count; j++)
+            foreach (int i in triggers)
+                for (int j = 0; j < live.Count; j++)
                 {
-                    if (!live[i].isTrigger && !live[j].isTrigger)
+                    // A pair of triggers is met once, from the later one.
+                    if (j == i || (live[j].isTrigger && j > i))
                         continue;
                     if ((owners[i] == null && owners[j] == null) || owners[i] == owners[j])
                         continue;
                     if (Shape2D.Gap(shapes[i], shapes[j]) >= 2f * contactOffset)
                         continue;
-                    long key = Key(live[i], live[j]);
+                    Collider2D a = live[Math.Min(i, j)], b = live[Math.Max(i, j)];
+                    long key = Key(a, b);
                     if (contacts.TryGetValue(key, out Contact contact))
                         stayed.Add(contact);
                     else
                     {
-                        contact = new Contact { a = live[i], b = live[j] };
+                        contact = new Contact { a = a, b = b };
                         entered.Add(contact);
                     }
                     now[key] = contact;
