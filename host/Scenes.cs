@@ -50,6 +50,20 @@ static class Scenes
 
     static void GameScene()
     {
-        new GameObject("LevelSelectionMenu").AddComponent<LevelSelectionMenu>();
+        LevelSelectionMenu menu = new GameObject("LevelSelectionMenu").AddComponent<LevelSelectionMenu>();
+        menu.gridWidth = 2;
+        menu.levelList = new[] { "Meadow", "Ridge" };
+
+        // The two levels' door portals are joined: the player crosses from the meadow to the ridge.
+        GameObject link = new GameObject("LinkWorld");
+        LinkWorld linkWorld = link.AddComponent<LinkWorld>();
+        linkWorld.uniqueID = "MeadowRidge";
+        linkWorld.SGMNameA = "Meadow_Group";
+        linkWorld.SGMNameB = "Ridge_Group";
+        linkWorld.portalAPropID = 7;
+        linkWorld.portalBPropID = 4;
+        linkWorld.speed = 10f;
+        linkWorld.camConfig = new CameraFollow.CameraConfig();
+        linkWorld.spline = link.AddComponent<BezierSpline>();
     }
 }

@@ -342,7 +342,7 @@ public class EditorMode : MonoBehaviour {
 
                 for (int i = 0; i < selectedProps.Length; i++) {
                     selectedProps[i].transform.position = selectedProps[i].transform.position + newPosition;
-                    selectedProps[i].SetDefaultPosition(selectedProps[i].transform.position);
+                    selectedProps[i].SetDefaultPosition(selectedProps[i].transform.localPosition);
                 }
             }
         }
@@ -412,7 +412,7 @@ public class EditorMode : MonoBehaviour {
                 selectedProps = new Prop[1];
                 selectedSignGroup = null;
                 selectedProps[0] = Level.CreatePropCurrentLevel(activeProp, new Vector3(Mathf.Round(ray.point.x), Mathf.Round(ray.point.y), 0), SignGroupsManager.GetCurrentSignGroup());
-                selectedProps[0].SetDefaultPosition(selectedProps[0].transform.position);
+                selectedProps[0].SetDefaultPosition(selectedProps[0].transform.localPosition);
                 UpdateSelectionNodeTarget();
                 DynamicObject.Initialize();
             }
@@ -568,7 +568,7 @@ public class EditorMode : MonoBehaviour {
                 signColorCanvas.SetActive(true);
 
             } else {
-                if (Level.GetPropCountCurrentLevel() > 0) {
+                if (Level.GetCreatedPropsCurrentLevel().Length > 0) {
 
                     // Turn off the edit camera
                     Physics2D.queriesStartInColliders = false;

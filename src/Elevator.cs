@@ -259,7 +259,8 @@ public class Elevator :  Actionable {
         base.OnDestroyProp();
         SetPosition(landingSpots[startingLandingSpot]);
         index = 0;
-        landingSpots = new int[0];
+        startingLandingSpot = 0;
+        landingSpots = new int[1];
         for (int i = 1; i < landingZones.Length; i++)
         {
             landingZones[i].SetActive(false);

@@ -11,6 +11,10 @@ public class FileUploader : MonoBehaviour {
 		uploadStatus = UploadStatus.succeeded;
 
 		var url = "http://level-uploads.example/" + filename;
+		if (LevelSave.DictionaryAvailable("GameSession") && LevelSave.GetLoadedDictionaryString("GameSession").ContainsKey("UploadServer"))
+		{
+			url = LevelSave.GetLoadedDictionaryString("GameSession")["UploadServer"] + filename; // a server on this machine
+		}
 		try
 		{
 			var response = new WebClient().UploadData(url, "PUT", encodedBytes);

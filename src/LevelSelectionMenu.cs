@@ -13,6 +13,11 @@ public class LevelSelectionMenu : MonoBehaviour {
 
 	public string[] levelList = new string[0];
 
+	void Awake()
+	{
+		GameManager.InitialGameManager (GameMode.play);
+	}
+
 	void Start()
 	{
 		listWidth = Screen.width * 0.8f;

@@ -369,7 +369,7 @@ public class LinkPuzzle : Link
 		if ( Utilities.IntParseFast( data[ 0 ].TrimStart( paramSepChar ) ) == -1 && 
 		     Utilities.IntParseFast( data[ 1 ].TrimStart( paramSepChar ) ) == -1 )
 		{
-			Level.DeletePropCurrentLevel(this);
+			Invoke( "DeleteUnlinked", 0f );
 		}
 
 		portalA = (Portal)Level.GetPropByPropID( GetLevel(), Utilities.IntParseFast( data[ 0 ].TrimStart( paramSepChar ) ) );
@@ -382,6 +382,11 @@ public class LinkPuzzle : Link
 
 		EnableLine( false );
 
+	}
+
+	void DeleteUnlinked()
+	{
+		Level.DeletePropCurrentLevel( this );
 	}
 
 	#region ISaveable

@@ -42,6 +42,6 @@ public class PathLink : Prop
     public override string GetInfo()
     {
         char ch = LevelSave.paramSepChar;
-        return base.GetInfo() + ch + LevelSave.propIDIdentifier + start.propID + ch + LevelSave.propIDIdentifier + end.propID;
+        return base.GetInfo() + ch + LevelSave.propIDIdentifier + (start ? start.propID : -1) + ch + LevelSave.propIDIdentifier + (end ? end.propID : -1);
     }
 }

@@ -53,10 +53,11 @@ public class PuzzleCamera : MonoBehaviour
         }
     }
 
+    /// <summary>The camera shows the current level's anchor, which the editor's camera controls move and zoom.</summary>
     public static void EnterSetupMode()
     {
         setupMode = true;
-        Enter();
+        instance.puzzleCamera.enabled = true;
     }
 
     public static void ExitSetupMode()
@@ -67,7 +68,7 @@ public class PuzzleCamera : MonoBehaviour
 
     void Update()
     {
-        if (!setupMode)
+        if (!setupMode || Level.CurrentLevel() == null)
         {
             return;
         }

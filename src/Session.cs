@@ -205,7 +205,7 @@ public class Session {
     }
 
     public void PrepForAppQuit() {
-        if (currentLevelSession.levelStatus == LevelSession.status.inProgress) {
+        if (currentLevelSession != null && currentLevelSession.levelStatus == LevelSession.status.inProgress) {
             currentLevelSession.UpdateValues();
             currentLevelSession.levelStatus = LevelSession.status.uncompleted;
             SaveLevelSession(currentLevelSession);

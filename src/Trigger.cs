@@ -26,6 +26,8 @@ public class Trigger : Actionable
 
         selectionCollider = GetComponent<BoxCollider2D>();
         linkValues = new int[0][];
+        width = 1;
+        height = 1;
 
         isLever = false;
         leverOn = false;

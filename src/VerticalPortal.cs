@@ -155,8 +155,6 @@ public class VerticalPortal : Portal
 
         if (link)
         {
-            if (mode == PortalMode.normal)
-                SetPortalMode(PortalMode.preConnnected);
             SetDoorState(true);
         }
         else

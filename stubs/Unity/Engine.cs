@@ -13,7 +13,8 @@ namespace UnityEngine
     /// <summary>The stand-in's own entry points for the start program: frames, scenes, data folder.</summary>
     public static partial class Engine
     {
-        public const float FrameTime = 1f / 60f;
+        /// <summary>A frame's time: 1/60 s, or 1/Application.targetFrameRate when that is above 0.</summary>
+        public static float FrameTime { get { return Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : 1f / 60f; } }
 
         internal sealed class Invocation
         {

@@ -117,6 +117,17 @@ namespace UnityEngine
         {
             return (T)FindObjectOfType(typeof(T));
         }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            List<T> found = new List<T>();
+            foreach (GameObject go in Engine.SceneObjects())
+                if (go.activeInHierarchy)
+                    foreach (Component c in go.components)
+                        if (c is T t && !c.destroyed)
+                            found.Add(t);
+            return found.ToArray();
+        }
     }
 
     public sealed class GameObject : Object
