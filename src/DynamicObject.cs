@@ -433,9 +433,9 @@ public class DynamicObject : MonoBehaviour
         Debug.Log("Dynam " + name);
         currentState = -Vector3.one;
 
-        if (DOCollisionLookup.ContainsKey(gameObject.GetInstanceID()))
+        if (DOCollisionLookup.ContainsKey(myCollider[0].gameObject.GetInstanceID()))   // keyed by the colliders' objects, as Level.AddToGroups adds them
         {
-            DOCollisionLookup.Remove(gameObject.GetInstanceID());
+            for (int col = 0; col < myCollider.Length; col++) DOCollisionLookup.Remove(myCollider[col].gameObject.GetInstanceID());
 
             if (updateMode != UpdateMode.child)
             {

@@ -125,7 +125,8 @@ public class EditorTests
                 "axis Mouse X 0", "axis Mouse Y 0", "release W", "frames 2", "tap E", "frames 2", "screen", "tap Q", "frames 2", "tap Q", "frames 2", "screen" },
             EditorScript.Select(9, 3), new[] { "tap E", "frames 2", "screen", "tap X", "frames 2", "screen" },
             EditorScript.Place("Elevator", 12, 3), EditorScript.Press("Landing Spot_0  0", "+", "Landing Spot_1  0"), new[] { "tap X", "frames 2" },
-            EditorScript.Place("Elevator", 12, 3), new[] { "screen" }, EditorScript.Save));
+            EditorScript.Place("Elevator", 12, 3), new[] { "screen" }, EditorScript.Place("Crate", 15, 3), new[] { "tap X", "frames 2" },
+            EditorScript.Place("Crate", 15, 3), EditorScript.Save));
         string[] screens = run.Screens;
         Assert.Contains("prop Wall_3 at (6.29, 3.6, 0) sg 0", screens[0]);
         Assert.Contains("prop Wall_3 at (6, 4, 0) rotated 270 sg 0", screens[1]);
@@ -139,6 +140,7 @@ public class EditorTests
         Assert.DoesNotContain("Door", file);
         Assert.Contains("\"Landing Spot_0  0\"", screens[5]);
         Assert.Equal("0|0", EditorScript.Params(file, "Elevator"));
+        Assert.Contains("\nCrate|13|1|", file);
         Assert.DoesNotContain("Exception", run.Output);
     }
 }
