@@ -42,7 +42,6 @@ namespace FMODUnity
         public static void AttachInstanceToGameObject(EventInstance instance, Transform transform, Rigidbody rigidBody = null)
         {
             instance.AttachedTransform = transform;
-            instance.AttachedRigidbody = rigidBody;
         }
 
         public static void PlayOneShotAttached(string path, GameObject gameObject)

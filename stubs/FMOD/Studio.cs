@@ -90,7 +90,6 @@ namespace FMOD.Studio
 
         // Stand-in only: what RuntimeManager.AttachInstanceToGameObject attached the instance to (null if nothing).
         public Transform AttachedTransform { get; internal set; }
-        public Rigidbody AttachedRigidbody { get; internal set; }
 
         // The same name gives the same parameter, so a value set through one is read through the other.
         public RESULT getParameter(string name, out ParameterInstance instance)

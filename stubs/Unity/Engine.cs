@@ -54,7 +54,6 @@ namespace UnityEngine
         /// <summary>Where Debug output goes: (kind, message).</summary>
         public static Action<string, string> LogHandler = (kind, message) => Console.WriteLine("[" + kind + "] " + message);
         public static int FrameCount { get; private set; }
-        public static int ExceptionCount { get; internal set; }
         /// <summary>True once Application.Quit was asked and no OnApplicationQuit cancelled it.</summary>
         public static bool HasQuit { get; private set; }
 
@@ -83,11 +82,6 @@ namespace UnityEngine
             foreach (GameObject go in objects.ToArray())
                 if (!go.destroyed)
                     yield return go;
-        }
-
-        public static IEnumerable<Scene> LoadedScenes()
-        {
-            return loadedScenes.ToArray();
         }
 
         /// <summary>Objects built between BeginLoading and EndLoading get Awake and OnEnable at the end, as a scene or prefab does.</summary>
@@ -419,7 +413,6 @@ namespace UnityEngine
         public static float time { get { return Engine.inFixedStep ? Engine.fixedTime : Engine.time; } }
         public static float deltaTime { get { return Engine.inFixedStep ? fixedDeltaTime : Engine.FrameTime; } }
         public static float smoothDeltaTime { get { return Engine.FrameTime; } }
-        public static int frameCount { get { return Engine.FrameCount; } }
     }
 
     public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
@@ -461,7 +454,6 @@ namespace UnityEngine
 
         public static void LogException(Exception exception)
         {
-            Engine.ExceptionCount++;
             Engine.LogHandler("Exception", exception.ToString());
         }
 

@@ -75,11 +75,6 @@ namespace UnityEngine
         {
             invocations.RemoveAll(i => i.methodName == methodName);
         }
-
-        public bool IsInvoking(string methodName)
-        {
-            return invocations.Exists(i => i.methodName == methodName);
-        }
     }
 
     public class YieldInstruction

@@ -2,7 +2,6 @@
 // written for this project. Objects live in the stand-in's Engine (Engine.cs), which runs their
 // life cycle in Unity's order.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine.SceneManagement;
@@ -190,10 +189,6 @@ namespace UnityEngine
                 Engine.OnActiveChanged(this, isActive);
         }
 
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
 
         public T AddComponent<T>() where T : Component
         {
@@ -337,10 +332,6 @@ namespace UnityEngine
             set { gameObjectInternal.tag = value; }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return gameObjectInternal.tag == tag;
-        }
 
         public Component GetComponent(Type type) { return gameObjectInternal.GetComponent(type); }
         public T GetComponent<T>() { return gameObjectInternal.GetComponent<T>(); }
@@ -375,7 +366,7 @@ namespace UnityEngine
 
     public enum Space { World, Self }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentInternal;
         internal readonly List<Transform> children = new List<Transform>();
@@ -443,8 +434,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
 
         public Transform Find(string name)
         {
@@ -456,11 +445,6 @@ namespace UnityEngine
                     return null;
             }
             return t;
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return children.ToArray().GetEnumerator();
         }
 
         public Vector3 position

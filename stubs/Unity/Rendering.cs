@@ -250,11 +250,6 @@ namespace UnityEngine
         public string trueStateTag;
         public string falseStateTag;
 
-        // Stand-in only: the parameters as set, for the screen.
-        public IReadOnlyDictionary<string, bool> Bools { get { return bools; } }
-        public IReadOnlyDictionary<string, float> Floats { get { return floats; } }
-        public IReadOnlyDictionary<string, int> Triggers { get { return triggers; } }
-
         public void SetBool(string name, bool value) { bools[name] = value; }
         public bool GetBool(string name) { return bools.TryGetValue(name, out bool value) && value; }
         public void SetFloat(string name, float value) { floats[name] = value; }
