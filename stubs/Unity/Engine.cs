@@ -85,12 +85,12 @@ namespace UnityEngine
         }
 
         /// <summary>Objects built between BeginLoading and EndLoading get Awake and OnEnable at the end, as a scene or prefab does.</summary>
-        public static void BeginLoading()
+        internal static void BeginLoading()
         {
             loadingDepth++;
         }
 
-        public static void EndLoading()
+        internal static void EndLoading()
         {
             if (--loadingDepth > 0)
                 return;
