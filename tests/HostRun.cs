@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -49,6 +50,14 @@ public sealed class HostRun
             ExitCode = process.ExitCode;
         }
         return Output;
+    }
+
+    /// <summary>Writes a level to the data folder, loads it in the editor, presses play and runs the script; returns the output.</summary>
+    public string PlayFromEditor(string levelName, IEnumerable<string> level, params string[] script)
+    {
+        Directory.CreateDirectory(Path.Combine(DataFolder, "Levels"));
+        File.WriteAllLines(Path.Combine(DataFolder, "Levels", levelName + ".txt"), level);
+        return Run("Editor", new[] { "frames 2", "press Load", "frames 2", "press " + levelName, "frames 2", "press play" }.Concat(script).ToArray());
     }
 
     /// <summary>The screens printed by the last run, in order.</summary>

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -11,13 +10,11 @@ public class PlayRuleTests
     static HostRun Play(string spawn, string[] props, params string[] script)
     {
         HostRun run = new HostRun();
-        Directory.CreateDirectory(Path.Combine(run.DataFolder, "Levels"));
-        File.WriteAllLines(Path.Combine(run.DataFolder, "Levels", "Rules.txt"), new[]
+        run.PlayFromEditor("Rules", new[]
         {
             "LevelData|0|1|Group|0|0|0", "Spawn|" + spawn + "|0|0|0|0|@0|0|1",
             "SignGroupBounds|-10|-2|0|0|0|0|@1|0|40|12", "SignFiller|-10|-1|0|0|0|0|@2|0|40|1",
-        }.Concat(props));
-        run.Run("Editor", new[] { "frames 2", "press Load", "frames 2", "press Rules", "frames 2", "press play" }.Concat(script).ToArray());
+        }.Concat(props), script);
         Assert.DoesNotContain("[Exception]", run.Output);
         return run;
     }

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -21,9 +20,7 @@ public class PuzzleTests
     static HostRun Play(string[] level, params string[] script)
     {
         HostRun run = new HostRun();
-        Directory.CreateDirectory(Path.Combine(run.DataFolder, "Levels"));
-        File.WriteAllLines(Path.Combine(run.DataFolder, "Levels", "Puzzle.txt"), level);
-        run.Run("Editor", new[] { "frames 2", "press Load", "frames 2", "press Puzzle", "frames 2", "press play", "frames 20" }.Concat(script).ToArray());
+        run.PlayFromEditor("Puzzle", level, new[] { "frames 20" }.Concat(script).ToArray());
         Assert.DoesNotContain("[Exception]", run.Output);
         return run;
     }
@@ -34,16 +31,11 @@ public class PuzzleTests
         return new[] { "mouse " + x + " " + y, "frames 1", "hold Mouse0", "frames 2", "mouse " + toX + " " + toY, "frames 3", "release Mouse0", "frames 3" };
     }
 
-    static string[] Script(params string[][] parts)
-    {
-        return parts.SelectMany(p => p).ToArray();
-    }
-
     [Fact]
     public void P6PuzzleModeMovesTheIslandToLinkItsPortalAndThePlayerWalksThroughThem()
     {
         // The island dragged 14 to the left: portal B's node meets portal A's.
-        HostRun run = Play(Islands, Script(new[] { "tap F", "frames 2", "screen" }, Drag(910, 342, 658, 342),
+        HostRun run = Play(Islands, EditorScript.Script(new[] { "tap F", "frames 2", "screen" }, Drag(910, 342, 658, 342),
             new[] { "screen", "tap F", "frames 2", "screen", "axis Horizontal 1", "frames 25", "screen", "frames 40", "screen" }));
         string[] screens = run.Screens;
         Assert.Contains("state: puzzleMode", screens[0]);
@@ -82,7 +74,7 @@ public class PuzzleTests
     [InlineData(460, 640, false)]
     public void DragIsRefusedOverAnotherGroupAndForThePlayersGroup(int x, int toX, bool noOverlapShown)
     {
-        HostRun run = Play(Islands, Script(new[] { "tap F", "frames 2" }, Drag(x, 342, toX, 342), new[] { "screen", "frames 70", "screen" }));
+        HostRun run = Play(Islands, EditorScript.Script(new[] { "tap F", "frames 2" }, Drag(x, 342, toX, 342), new[] { "screen", "frames 70", "screen" }));
         Assert.Contains("sign group 0 \"Start\" at (0, 0, 0)", run.Screens[0]);
         Assert.Contains("sign group 1 \"Island\" at (20, 0, 0)", run.Screens[0]);
         Assert.Equal(noOverlapShown, run.Screens[0].Contains("ui: NoOverlap"));
@@ -93,7 +85,7 @@ public class PuzzleTests
     public void LinkIsMadeHoldsWhileStretchedAndBreaksWhenPulledTooFar()
     {
         // Brought together (island at 6), pulled 5 to the right (nodes 6 apart), then 20 more (26 apart).
-        HostRun run = Play(Islands, Script(new[] { "tap F", "frames 2" }, Drag(910, 342, 658, 342), new[] { "screen" },
+        HostRun run = Play(Islands, EditorScript.Script(new[] { "tap F", "frames 2" }, Drag(910, 342, 658, 342), new[] { "screen" },
             Drag(658, 342, 748, 342), new[] { "screen" }, Drag(748, 342, 1108, 342), new[] { "screen" }));
         string[] screens = run.Screens;
         Assert.Contains("portalA=DoorPortal_4 portalB=DoorPortal_7", screens[0]);
@@ -111,7 +103,7 @@ public class PuzzleTests
         // A piston in each group; the zone (x 18 to 32) holds the island until it is dragged 5 to the left.
         string[] level = { Islands[0], Islands[1], Islands[2], Islands[3], Islands[6], Islands[7], Islands[9], "Piston|-5|1|0|0|0|0|@3|0|20|0|True|1|4|2|0|False",
             "Piston|5|1|0|0|0|0|@4|1|20|0|True|1|4|2|0|False", "NonResetZone|18|-3|0|0|0|0|@9|0|14|16" };
-        HostRun run = Play(level, Script(new[] { "frames 70", "screen", "tap F", "frames 2", "tap F", "frames 2", "screen", "tap F", "frames 2" },
+        HostRun run = Play(level, EditorScript.Script(new[] { "frames 70", "screen", "tap F", "frames 2", "tap F", "frames 2", "screen", "tap F", "frames 2" },
             Drag(910, 342, 820, 342), new[] { "tap F", "frames 2", "screen" }));
         string[] screens = run.Screens;
         Assert.Contains("Piston_3 at (-5, 1, 0) sg 0 state=extending", screens[0]);

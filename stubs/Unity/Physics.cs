@@ -238,18 +238,6 @@ namespace UnityEngine
         public Vector2 normal { get; internal set; }
         public float distance { get; internal set; }
 
-        /// <summary>The transform of the body or, without one, of the collider that was hit.</summary>
-        public Transform transform
-        {
-            get
-            {
-                if (collider == null)
-                    return null;
-                Rigidbody2D body = collider.attachedRigidbody;
-                return body != null ? body.transform : collider.transform;
-            }
-        }
-
         public static implicit operator bool(RaycastHit2D hit)
         {
             return hit.collider != null;
@@ -601,18 +589,6 @@ namespace UnityEngine
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
         public Collider collider { get; internal set; }
-
-        /// <summary>The transform of the rigidbody or, without one, of the collider that was hit.</summary>
-        public Transform transform
-        {
-            get
-            {
-                if (collider == null)
-                    return null;
-                Rigidbody body = Physics2D.FindUp<Rigidbody>(collider.transform);
-                return body != null ? body.transform : collider.transform;
-            }
-        }
     }
 
     public static class Physics
