@@ -22,6 +22,7 @@ public class PlayModeManager : MonoBehaviour
             return;
         }
         Level.ChangeLevel(levelName);
+        PuzzleMode.LevelInit();
         DynamicObject.Initialize();
     }
 

@@ -162,7 +162,7 @@ public class PlayerMoveBetween : MonoBehaviour
         {
             PlayerMotor.Climb(false);
             Hands.ChangeHeldPropSignGroup(enteringSignGroupID);
-            Level.ChangeSignGroup(enteringSignGroupID);
+            Level.ChangeSignGroup(enteringSignGroupID, enteringLevel);
             PlayModeManager.ChangeLevel(enteringLevel);
             climbBetween = false;
             portalA.FinishTransit();

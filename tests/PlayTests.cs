@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -79,6 +80,27 @@ public class PlayTests
         Assert.Contains("mode: play  state: notSpawned", run.Screens[3]);
         Assert.DoesNotContain("level:", run.Screens[3]);
         Assert.Contains("\"Ridge\"", run.Screens[3]);
+    }
+
+    [Fact]
+    public void P4ClimbedIntoTheLinkedLevelItsSignGroupIsEnteredAndItsSavedLinkIsJoined()
+    {
+        // Meadow's vertical portal (prop 7) climbs to Ridge's (prop 4) in Ridge's second sign group, where a Link joins two door portals.
+        HostRun run = new HostRun();
+        Directory.CreateDirectory(Path.Combine(run.DataFolder, "Levels"));
+        File.WriteAllLines(Path.Combine(run.DataFolder, "Levels", "Meadow.txt"), new[] { "LevelData|0|1|Group|0|0|0", "Spawn|0|2|0|0|0|0|@0|0|1",
+            "SignGroupBounds|-10|-2|0|0|0|0|@1|0|20|12", "SignFiller|-10|-1|0|0|0|0|@2|0|20|1", "VerticalPortal|0|1|0|0|0|0|@7|0|@-1|0|1|10|False" });
+        File.WriteAllLines(Path.Combine(run.DataFolder, "Levels", "Ridge.txt"), new[] { "LevelData|0|2|A|40|0|0|B|60|0|0", "Spawn|0|2|0|0|0|0|@0|0|1",
+            "SignGroupBounds|-10|-2|0|0|0|0|@1|0|20|12", "SignGroupBounds|-10|-2|0|0|0|0|@2|1|30|12", "SignFiller|-10|-1|0|0|0|0|@3|1|30|1",
+            "VerticalPortal|0|4|0|0|0|0|@4|1|@-1|1|1|10|False", "SignFiller|-1|3|0|0|0|0|@5|1|3|1", "Trigger|5|0.5|0|0|0|0|@6|1|1|1|False|False|@7",
+            "DoorPortal|6|1|0|0|0|0|@7|1|@9|True|0|10|False", "DoorPortal|12|1|0|0|0|0|@8|1|@9|False|0|10|False", "Link|0|0|0|0|0|0|@9|1|@7|@8" });
+        run.Run("Game", "frames 2", "press Meadow", "frames 20", "tap S", "frames 5", "axis Vertical 1", "frames 400", "axis Vertical 0", "frames 5", "screen",
+            "axis Horizontal 1", "frames 60", "screen", "frames 60", "screen");
+        Assert.DoesNotContain("[Exception]", run.Output);
+        Assert.Contains("level: Ridge (current, sign group 1)", run.Screens[0]);
+        Assert.Contains("player: (60, 4.8, 0) grounded", run.Screens[0]);
+        Assert.Contains("DoorPortal_14 at (66, 1, 0) sg 1 mode=normal doorUnlocked=True inTransit=True", run.Screens[1]);
+        Assert.True(Player(run.Screens[2])[0] > 72.5f);
     }
 
     [Fact]
