@@ -568,7 +568,7 @@ public class EditorMode : MonoBehaviour {
                 signColorCanvas.SetActive(true);
 
             } else {
-                if (Level.GetCreatedPropsCurrentLevel().Length > 0) {
+                if (Level.GetPropCountCurrentLevel() > 0) {
 
                     // Turn off the edit camera
                     Physics2D.queriesStartInColliders = false;

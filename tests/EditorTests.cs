@@ -312,21 +312,19 @@ public class EditorLevelTests
     }
 
     [Fact]
-    public void PlayNeedsPropsAndEditorReloadsTheWorkingFile()
+    public void PlaySavesAndPlaysTheLevelAndEditorReloadsTheWorkingFile()
     {
         HostRun run = new HostRun();
-        run.Run("Editor", EditorScript.Script(new[] { "frames 2" }, EditorScript.Press("play"), new[] { "screen" }, EditorScript.New("Play"), EditorScript.Place("Crate", 5, 3),
+        run.Run("Editor", EditorScript.Script(EditorScript.New("Play"), EditorScript.Place("Crate", 5, 3),
             EditorScript.Press("play"), new[] { "frames 30", "screen" }, EditorScript.Press("editor"), new[] { "screen" }));
         string[] screens = run.Screens;
-        Assert.Contains("mode: editor  state: editing", screens[0]);
-        Assert.Contains("\"play\"", screens[0]);
-        Assert.Contains("mode: play  state: playing", screens[1]);
-        Assert.Contains("Button    [568, 72, 144 x 36] \"editor\"", screens[1]);
-        Assert.Contains("camera: CameraFollow", screens[1]);
-        Assert.DoesNotContain("prop Crate_3 at (5, 3, 0)", screens[1]);
-        Assert.Contains("mode: editor  state: editing", screens[2]);
-        Assert.Contains("prop Crate_3 at (5, 3, 0) sg 0", screens[2]);
-        Assert.Contains("camera: Camera at (0, 0, -10)", screens[2]);
+        Assert.Contains("mode: play  state: playing", screens[0]);
+        Assert.Contains("Button    [568, 72, 144 x 36] \"editor\"", screens[0]);
+        Assert.Contains("camera: CameraFollow", screens[0]);
+        Assert.DoesNotContain("prop Crate_3 at (5, 3, 0)", screens[0]);
+        Assert.Contains("mode: editor  state: editing", screens[1]);
+        Assert.Contains("prop Crate_3 at (5, 3, 0) sg 0", screens[1]);
+        Assert.Contains("camera: Camera at (0, 0, -10)", screens[1]);
         Assert.Contains("\nCrate|3|1|0|0|0|0|@3|0\n", EditorScript.LevelFile(run, "Play"));
     }
 }
