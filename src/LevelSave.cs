@@ -71,7 +71,7 @@ public static class LevelSave
         return LoadFile(workingLevelFileName, true);
     }
 
-    /// <summary>Reads a level from the data folder, else from the levels that ship in Resources/Levels; null when there is none or it is damaged.</summary>
+    /// <summary>Reads a level from the data folder, else from the levels that ship in Resources/Levels; null when there is none.</summary>
     public static LevelObject LoadFile(string levelFileName, bool setAsWorkingFile)
     {
         string levelName = LevelName(levelFileName);
@@ -95,7 +95,7 @@ public static class LevelSave
             return null;
         }
         LevelObject level = ParseLevel(levelName, text);
-        if (level != null && setAsWorkingFile)
+        if (setAsWorkingFile)
         {
             workingLevelFileName = levelName + levelExtension;
         }
@@ -105,13 +105,7 @@ public static class LevelSave
     static LevelObject ParseLevel(string levelName, string text)
     {
         string[] lines = text.Replace("\r", string.Empty).Split('\n');
-        LevelObject.LevelData levelData = ParseLevelData(lines[0]);
-        if (levelData == null)
-        {
-            Debug.LogError("Level \"" + levelName + "\" is damaged: its first line is not its level data");
-            return null;
-        }
-        LevelObject level = new LevelObject(levelName, levelData);
+        LevelObject level = new LevelObject(levelName, ParseLevelData(lines[0]));
         for (int i = 1; i < lines.Length; i++)
         {
             if (lines[i].Trim().Length == 0)
@@ -119,23 +113,11 @@ public static class LevelSave
                 continue;
             }
             string[] data = lines[i].Split(paramSepChar);
-            if (data.Length < 7 || !Resource.IsProp(data[0]))
-            {
-                Debug.LogError("Level \"" + levelName + "\" line " + (i + 1) + " is damaged and was skipped: " + lines[i]);
-                continue;
-            }
-            try
-            {
-                Vector3 position = new Vector3(ToFloat(data[1]), ToFloat(data[2]), ToFloat(data[3]));
-                Vector3 rotation = new Vector3(ToFloat(data[4]), ToFloat(data[5]), ToFloat(data[6]));
-                string[] parameters = new string[data.Length - 7];
-                System.Array.Copy(data, 7, parameters, 0, parameters.Length);
-                level.AddProp(data[0], position, rotation, parameters);
-            }
-            catch (System.FormatException)
-            {
-                Debug.LogError("Level \"" + levelName + "\" line " + (i + 1) + " is damaged and was skipped: " + lines[i]);
-            }
+            Vector3 position = new Vector3(ToFloat(data[1]), ToFloat(data[2]), ToFloat(data[3]));
+            Vector3 rotation = new Vector3(ToFloat(data[4]), ToFloat(data[5]), ToFloat(data[6]));
+            string[] parameters = new string[data.Length - 7];
+            System.Array.Copy(data, 7, parameters, 0, parameters.Length);
+            level.AddProp(data[0], position, rotation, parameters);
         }
         return level;
     }
@@ -143,26 +125,15 @@ public static class LevelSave
     static LevelObject.LevelData ParseLevelData(string line)
     {
         string[] data = line.Split(paramSepChar);
-        try
+        int count = int.Parse(data[2], CultureInfo.InvariantCulture);
+        string[] names = new string[count];
+        Vector3[] origins = new Vector3[count];
+        for (int i = 0; i < count; i++)
         {
-            if (data[0] != levelDataTag)
-            {
-                return null;
-            }
-            int count = int.Parse(data[2], CultureInfo.InvariantCulture);
-            string[] names = new string[count];
-            Vector3[] origins = new Vector3[count];
-            for (int i = 0; i < count; i++)
-            {
-                names[i] = data[3 + i * 4];
-                origins[i] = new Vector3(ToFloat(data[4 + i * 4]), ToFloat(data[5 + i * 4]), ToFloat(data[6 + i * 4]));
-            }
-            return new LevelObject.LevelData(int.Parse(data[1], CultureInfo.InvariantCulture), names, origins);
+            names[i] = data[3 + i * 4];
+            origins[i] = new Vector3(ToFloat(data[4 + i * 4]), ToFloat(data[5 + i * 4]), ToFloat(data[6 + i * 4]));
         }
-        catch (System.Exception e) when (e is System.FormatException || e is System.IndexOutOfRangeException)
-        {
-            return null;
-        }
+        return new LevelObject.LevelData(int.Parse(data[1], CultureInfo.InvariantCulture), names, origins);
     }
 
     /// <summary>Writes the props to the working level file.</summary>

@@ -41,12 +41,6 @@ public static class Resource
         return names;
     }
 
-    public static bool IsProp(string prefabName)
-    {
-        LoadPrefabs();
-        return prefabs.ContainsKey(prefabName);
-    }
-
     /// <summary>Returns an active instance of the prop, from the pool or new.</summary>
     public static GameObject TakeProp(string prefabName)
     {

@@ -43,26 +43,15 @@ public class LevelFileTests
     }
 
     [Fact]
-    public void DamagedLinesAreSkippedAndADamagedFirstLineRefusesTheLevel()
+    public void LinksSavedWithoutTheirEndsAreDroppedOnceTheLevelIsLoaded()
     {
         HostRun run = new HostRun();
-        WriteLevel(run, "Damaged", "LevelData|0|1|Group|0|0|0\nSpawn|1|1|0|0|0|0|@0|0|1\nNothing|1|1|0|0|0|0|@1|0\nCrate|1|2\nCrate|x|0|0|0|0|0|@2|0\n\nCrate|4|1|0|0|0|0|@3|0\n");
-        WriteLevel(run, "Headless", "Spawn|1|1|0|0|0|0|@0|0|1\n");
         WriteLevel(run, "Unlinked", "LevelData|0|1|Group|0|0|0\nSpawn|0|0|0|0|0|0|@0|0|1\nLink|0|0|0|0|0|0|@1|0|@-1|@-1\nPathLink|1|0|0|0|0|0|@2|0|@-1|@-1\nDoor|2|0|0|0|0|0|@3|0|True|False\n");
-        run.Run("Editor", EditorScript.Script(new[] { "frames 2" }, EditorScript.Press("Load", "Damaged"), new[] { "screen" }, EditorScript.Press("Load", "Unlinked"),
-            EditorScript.Select(2, 0), new[] { "screen" }, EditorScript.Press("Load", "Headless"), new[] { "screen" }));
-        foreach (string line in new[] { "line 3 is damaged and was skipped: Nothing|", "line 4 is damaged and was skipped: Crate|1|2", "line 5 is damaged and was skipped: Crate|x|" })
-            Assert.Contains("[Error] Level \"Damaged\" " + line, run.Output);
-        Assert.DoesNotContain("line 6 ", run.Output);
-        Assert.Contains("prop Spawn_0 at (1, 1, 0)", run.Screens[0]);
-        Assert.Contains("prop Crate_3 at (4, 1, 0) sg 0", run.Screens[0]);
-        Assert.Equal(3, run.Screens[0].Split('\n').Count(l => l.StartsWith("  prop ")));
-        Assert.Contains("[Error] Level \"Headless\" is damaged: its first line is not its level data", run.Output);
-        Assert.DoesNotContain("level:", run.Screens[2]);
-        // Links saved without their ends are dropped once the level is loaded; the props after them keep their own parameters.
-        Assert.DoesNotContain("Link_", run.Screens[1]);
-        Assert.Contains("\"Open Right\" on", run.Screens[1]);
-        Assert.Contains("\"OpenOnPlay\" off", run.Screens[1]);
+        run.Run("Editor", EditorScript.Script(new[] { "frames 2" }, EditorScript.Press("Load", "Unlinked"), EditorScript.Select(2, 0), new[] { "screen" }));
+        // The props after them keep their own parameters.
+        Assert.DoesNotContain("Link_", run.LastScreen);
+        Assert.Contains("\"Open Right\" on", run.LastScreen);
+        Assert.Contains("\"OpenOnPlay\" off", run.LastScreen);
     }
 }
 
