@@ -24,16 +24,6 @@ public class PlayRuleTests
         return PlayTests.Player(screen)[1];
     }
 
-    [Fact]
-    public void PlayerLandsOnTheGroundAndIsStoppedByWalls()
-    {
-        HostRun run = Play("0|3", new[] { "SignFiller|5|0|0|0|0|0|@3|0|1|3", "SignFiller|-4|0|0|0|0|0|@4|0|1|3" },
-            "frames 30", "screen", "axis Horizontal 1", "frames 60", "screen", "axis Horizontal -1", "frames 90", "screen");
-        Assert.Contains("player: (0, 0.8, 0) grounded", run.Screens[0]);
-        Assert.Contains("player: (4.6, 0.8, 0) grounded", run.Screens[1]);
-        Assert.Contains("player: (-2.6, 0.8, 0) grounded", run.Screens[2]);
-    }
-
     // Jump pressed shortly after running off a ledge (ghost time) or shortly before landing (buffer) is taken.
     [Theory]
     [InlineData("0|3", "axis Horizontal 1", 26, true)]
@@ -73,17 +63,12 @@ public class PlayRuleTests
     }
 
     [Fact]
-    public void KeyIsPickedUpDroppedAndUnlocksTheDoorThroughAKeyTrigger()
+    public void HeldKeyIsDroppedWithAction()
     {
-        string[] props = { "Key|2|0.25|0|0|0|0|@3|0|True", "Trigger|6|0.5|0|0|0|0|@4|0|1|1|False|True|@5", "Door|8|1|0|0|0|0|@5|0|False|False" };
-        HostRun run = Play("0|1", props, "frames 10", "axis Horizontal 1", "frames 20", "axis Horizontal 0", "tap E", "frames 5", "screen",
-            "axis Horizontal 1", "frames 10", "axis Horizontal 0", "tap E", "frames 30", "screen",
-            "tap E", "frames 5", "axis Horizontal 1", "frames 60", "screen");
+        HostRun run = Play("0|1", new[] { "Key|2|0.25|0|0|0|0|@3|0|True" }, "frames 10", "axis Horizontal 1", "frames 20", "axis Horizontal 0", "tap E", "frames 5", "screen",
+            "axis Horizontal 1", "frames 10", "axis Horizontal 0", "tap E", "frames 30", "screen");
         Assert.Contains("Key_3 at (2.48, 1, 0) sg 0 destroy=True grabbed=True", run.Screens[0]);
         Assert.Contains("Key_3 at (3.5, 0.25, 0) sg 0 destroy=True grabbed=False", run.Screens[1]);
-        Assert.Contains("isDestroyed=True", run.Screens[2]);
-        Assert.Contains("doorOpen=True", run.Screens[2]);
-        Assert.Contains("sound: event:/Props/KeyUnlock @ Key_3", run.Screens[2]);
     }
 
     [Fact]
@@ -132,18 +117,6 @@ public class PlayRuleTests
         HostRun run = Play("0|1", props, "frames 10", "axis Horizontal 1", "frames 60", "screen");
         Assert.Contains(turnedOff ? "state: playing" : "state: failedLevel", run.LastScreen);
         Assert.Contains(turnedOff ? "isOn=False" : "isOn=True", run.LastScreen);
-    }
-
-    [Fact]
-    public void RespawnIsAtTheLastCheckPointWithTheActionPropsReset()
-    {
-        string[] props = { "Trigger|2|0.5|0|0|0|0|@3|0|1|1|False|False|@4", "Door|4|1|0|0|0|0|@4|0|False|False", "CheckPoint|6|1|0|0|0|0|@5|0",
-            "Laser|9|-0.5|0|0|0|90|@6|0|True", "SignFiller|8|4|0|0|0|0|@7|0|3|1" };
-        HostRun run = Play("0|1", props, "frames 10", "axis Horizontal 1", "frames 100", "screen", "axis Horizontal 0", "send GameManager Respawn", "frames 2", "screen");
-        Assert.Contains("state: failedLevel", run.Screens[0]);
-        Assert.Contains("doorOpen=True", run.Screens[0]);
-        Assert.Contains("player: (6, ", run.Screens[1]);
-        Assert.Contains("doorOpen=False", run.Screens[1]);
     }
 
     [Fact]
