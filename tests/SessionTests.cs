@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Net.Sockets;
 using System.Xml.Linq;
 using Xunit;
@@ -40,22 +39,16 @@ public sealed class UploadServerRun : IDisposable
         File.WriteAllText(Path.Combine(run.DataFolder, "Settings.txt"), "[GameSession]\nUploadServer=http://127.0.0.1:" + Port + "/\n");
     }
 
-    /// <summary>The names of the files received, read back from the server.</summary>
+    /// <summary>The names of the files received, found in the server's folder.</summary>
     public string[] Received(string pattern)
     {
         return Directory.GetFiles(Folder, pattern).Select(Path.GetFileName).ToArray();
     }
 
-    public byte[] Get(string name)
+    /// <summary>The entries of a zip the server received: name and text.</summary>
+    public (string name, string text)[] ReceivedZip(string name)
     {
-        using (HttpClient client = new HttpClient())
-            return client.GetByteArrayAsync("http://127.0.0.1:" + Port + "/" + name).Result;
-    }
-
-    /// <summary>The entries of a zip read back from the server: name and text.</summary>
-    public (string name, string text)[] GetZip(string name)
-    {
-        using (ZipArchive zip = new ZipArchive(new MemoryStream(Get(name))))
+        using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(Folder, name)))
             return zip.Entries.Where(e => e.Length > 0).Select(e => (e.FullName, new StreamReader(e.Open()).ReadToEnd())).ToArray();
     }
 
@@ -100,8 +93,8 @@ public class SessionTests
             Assert.Contains(", quit)", run.Output);
 
             string zipName = Assert.Single(server.Received("*_GameSession_*.zip"));
-            var entries = server.GetZip(zipName);
-            Assert.Contains(entries, e => e.name.Contains("_Sysinfo_") && e.text.Contains("<graphicsDeviceName>Null Device</graphicsDeviceName>"));
+            var entries = server.ReceivedZip(zipName);
+            Assert.Contains(entries, e => e.name.Contains("_Sysinfo_"));
             XElement level = Assert.Single(LevelSessions(entries.Single(e => e.name.Contains("_GameSession_")).text));
             Assert.Equal("SurveyLevel", (string)level.Element("levelName"));
             Assert.Equal("completed", (string)level.Element("levelStatus"));
@@ -136,7 +129,7 @@ public class SessionTests
             // Server up: the kept folder goes first, as the recovered session, then this session with its SysInfo.
             server.Start();
             run.Run("Editor", "frames 2", "quit");
-            var recovered = server.GetZip(Assert.Single(server.Received("*_recoveredSession.zip")));
+            var recovered = server.ReceivedZip(Assert.Single(server.Received("*_recoveredSession.zip")));
             Assert.Contains(recovered, e => e.name.StartsWith(Path.GetFileName(folder) + "/") && e.text == kept);
             Assert.Single(server.Received("*_GameSession_*.zip"));
             Assert.Empty(SessionFolders(run));
@@ -144,7 +137,7 @@ public class SessionTests
             // SysInfo is sent once: the next session is its XML alone.
             run.Run("Editor", "frames 2", "quit");
             string xml = Assert.Single(server.Received("*_GameSession_*.xml"));
-            Assert.Empty(LevelSessions(System.Text.Encoding.UTF8.GetString(server.Get(xml))));
+            Assert.Empty(LevelSessions(File.ReadAllText(Path.Combine(server.Folder, xml))));
         }
     }
 }

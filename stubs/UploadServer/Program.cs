@@ -1,7 +1,5 @@
 // Stand-in for the session upload server (the server FileUploader.UploadFile sends the zipped sessions to).
-// Listens on http://127.0.0.1:<port>/ ; PUT /<filename> stores the body as <dir>/<filename> (200),
-// GET /<filename> sends the stored bytes back (200, or 404), any other method gets 405.
-// File names only: a name that is empty or holds '/', '\' or ".." is refused with 400.
+// Listens on http://127.0.0.1:<port>/ ; PUT /<filename> stores the body as <dir>/<filename> and answers 200.
 // Usage: dotnet run --project stubs/UploadServer -- [--port 8765] [--dir ./uploads]
 // One line per request on the output. Stops on Ctrl+C (or when the process is killed).
 using System;
@@ -97,93 +95,14 @@ static class Program
     static void Handle(HttpListenerContext context, string dir)
     {
         HttpListenerRequest request = context.Request;
-        HttpListenerResponse response = context.Response;
-        string method = request.HttpMethod;
-        string rawUrl = request.RawUrl ?? "";
-        string name = FileName(rawUrl);
+        string name = Path.GetFileName(Uri.UnescapeDataString(request.Url.AbsolutePath));
+        using (FileStream file = File.Create(Path.Combine(dir, name)))
+        {
+            request.InputStream.CopyTo(file);
+        }
+        context.Response.StatusCode = 200;
+        context.Response.Close();
 
-        int status;
-        string note;
-        byte[] body = null;
-
-        if (method != "PUT" && method != "GET")
-        {
-            status = 405;
-            note = "method not allowed";
-            response.AddHeader("Allow", "GET, PUT");
-        }
-        else if (name == null)
-        {
-            status = 400;
-            note = "bad file name";
-        }
-        else if (method == "PUT")
-        {
-            byte[] data;
-            using (MemoryStream memory = new MemoryStream())
-            {
-                request.InputStream.CopyTo(memory);
-                data = memory.ToArray();
-            }
-            string path = Path.Combine(dir, name);
-            File.WriteAllBytes(path, data);
-            status = 200;
-            note = "stored " + data.Length + " bytes as " + name;
-        }
-        else
-        {
-            string path = Path.Combine(dir, name);
-            if (File.Exists(path))
-            {
-                body = File.ReadAllBytes(path);
-                status = 200;
-                note = "sent " + body.Length + " bytes";
-            }
-            else
-            {
-                status = 404;
-                note = "not found";
-            }
-        }
-
-        response.StatusCode = status;
-        if (body != null)
-        {
-            response.ContentType = "application/octet-stream";
-            response.ContentLength64 = body.Length;
-            response.OutputStream.Write(body, 0, body.Length);
-        }
-        else
-        {
-            response.ContentLength64 = 0;
-        }
-        response.Close();
-
-        Console.WriteLine(method + " " + rawUrl + " -> " + status + " " + note);
-    }
-
-    // The file name in the request target, or null when it is not a plain file name.
-    static string FileName(string rawUrl)
-    {
-        string target = rawUrl;
-        int query = target.IndexOfAny(new[] { '?', '#' });
-        if (query >= 0)
-            target = target.Substring(0, query);
-        if (!target.StartsWith("/", StringComparison.Ordinal))
-            return null;
-
-        string name;
-        try
-        {
-            name = Uri.UnescapeDataString(target.Substring(1));
-        }
-        catch (Exception)
-        {
-            return null;
-        }
-
-        if (name.Length == 0 || name.Contains("/") || name.Contains("\\") || name.Contains("..") || name.IndexOf('\0') >= 0)
-            return null;
-        return name;
+        Console.WriteLine(request.HttpMethod + " " + request.RawUrl + " -> 200 stored as " + name);
     }
 }
