@@ -276,9 +276,8 @@ public class EditorLevelTests
     public void LoadListsTheCreatedLevelsAndMovesTheCameraToTheSpawn()
     {
         HostRun run = new HostRun();
-        Directory.CreateDirectory(Path.Combine(run.DataFolder, "Levels"));
-        File.WriteAllText(Path.Combine(run.DataFolder, "Levels", "Far.txt"), "LevelData|1|1|Group|0|0|0\nSpawn|7|4|0|0|0|0|@0|0|1\nSignGroupBounds|0|0|0|0|0|0|@1|0|4|4\nCrate|3|1|0|0|0|0|@2|0\n");
-        File.WriteAllText(Path.Combine(run.DataFolder, "Levels", "Near.txt"), "LevelData|0|1|Group|0|0|0\nSpawn|1|1|0|0|0|0|@0|0|1\n");
+        run.WriteLevel("Far", "LevelData|1|1|Group|0|0|0\nSpawn|7|4|0|0|0|0|@0|0|1\nSignGroupBounds|0|0|0|0|0|0|@1|0|4|4\nCrate|3|1|0|0|0|0|@2|0\n");
+        run.WriteLevel("Near", "LevelData|0|1|Group|0|0|0\nSpawn|1|1|0|0|0|0|@0|0|1\n");
         run.Run("Editor", EditorScript.Script(new[] { "frames 2" }, EditorScript.Press("Load"), new[] { "screen" }, EditorScript.Press("Far"), new[] { "screen" }));
         Assert.Contains("\"Cancel\"", run.Screens[0]);
         Assert.Contains("Button    [0, 360, 288 x 36] \"Far\"", run.Screens[0]);

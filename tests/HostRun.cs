@@ -52,11 +52,17 @@ public sealed class HostRun
         return Output;
     }
 
+    /// <summary>Writes a level file to the data folder, where the game looks for it first.</summary>
+    public void WriteLevel(string levelName, string text)
+    {
+        Directory.CreateDirectory(Path.Combine(DataFolder, "Levels"));
+        File.WriteAllText(Path.Combine(DataFolder, "Levels", levelName + ".txt"), text);
+    }
+
     /// <summary>Writes a level to the data folder, loads it in the editor, presses play and runs the script; returns the output.</summary>
     public string PlayFromEditor(string levelName, IEnumerable<string> level, params string[] script)
     {
-        Directory.CreateDirectory(Path.Combine(DataFolder, "Levels"));
-        File.WriteAllLines(Path.Combine(DataFolder, "Levels", levelName + ".txt"), level);
+        WriteLevel(levelName, string.Join("\n", level));
         return Run("Editor", new[] { "frames 2", "press Load", "frames 2", "press " + levelName, "frames 2", "press play" }.Concat(script).ToArray());
     }
 

@@ -19,17 +19,11 @@ public class LevelFileTests
         "VerticalPortal|12|5|0|0|0|0|@29|0|@-1|1|1|10|True\nWall|1|8|0|0|0|90|@30|0|2|1\nAIBrain|2|9|0|0|0|0|@31|0\nAIPathNode|3|9|0|0|0|0|@32|0\n" +
         "SignGroupBounds|-2|-2|0|0|0|0|@33|1|4|4\nCrate|1|0|0|0|0|0|@34|1\nSignFiller|-1|-1|0|0|0|0|@35|1|3|1\n";
 
-    static void WriteLevel(HostRun run, string name, string text)
-    {
-        Directory.CreateDirectory(Path.Combine(run.DataFolder, "Levels"));
-        File.WriteAllText(Path.Combine(run.DataFolder, "Levels", name + ".txt"), text);
-    }
-
     [Fact]
     public void ALevelLoadedAndSavedAgainIsTheSame()
     {
         HostRun run = new HostRun();
-        WriteLevel(run, "All", AllKinds);
+        run.WriteLevel("All", AllKinds);
         run.Run("Editor", EditorScript.Script(new[] { "frames 2" }, EditorScript.Press("Load", "All"), new[] { "screen" }, EditorScript.Save));
         Assert.Equal(AllKinds, EditorScript.LevelFile(run, "All"));
         string screen = run.LastScreen;
@@ -46,7 +40,7 @@ public class LevelFileTests
     public void LinksSavedWithoutTheirEndsAreDroppedOnceTheLevelIsLoaded()
     {
         HostRun run = new HostRun();
-        WriteLevel(run, "Unlinked", "LevelData|0|1|Group|0|0|0\nSpawn|0|0|0|0|0|0|@0|0|1\nLink|0|0|0|0|0|0|@1|0|@-1|@-1\nPathLink|1|0|0|0|0|0|@2|0|@-1|@-1\nDoor|2|0|0|0|0|0|@3|0|True|False\n");
+        run.WriteLevel("Unlinked", "LevelData|0|1|Group|0|0|0\nSpawn|0|0|0|0|0|0|@0|0|1\nLink|0|0|0|0|0|0|@1|0|@-1|@-1\nPathLink|1|0|0|0|0|0|@2|0|@-1|@-1\nDoor|2|0|0|0|0|0|@3|0|True|False\n");
         run.Run("Editor", EditorScript.Script(new[] { "frames 2" }, EditorScript.Press("Load", "Unlinked"), EditorScript.Select(2, 0), new[] { "screen" }));
         // The props after them keep their own parameters.
         Assert.DoesNotContain("Link_", run.LastScreen);

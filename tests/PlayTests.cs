@@ -1,5 +1,4 @@
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -87,13 +86,12 @@ public class PlayTests
     {
         // Meadow's vertical portal (prop 7) climbs to Ridge's (prop 4) in Ridge's second sign group, where a Link joins two door portals.
         HostRun run = new HostRun();
-        Directory.CreateDirectory(Path.Combine(run.DataFolder, "Levels"));
-        File.WriteAllLines(Path.Combine(run.DataFolder, "Levels", "Meadow.txt"), new[] { "LevelData|0|1|Group|0|0|0", "Spawn|0|2|0|0|0|0|@0|0|1",
-            "SignGroupBounds|-10|-2|0|0|0|0|@1|0|20|12", "SignFiller|-10|-1|0|0|0|0|@2|0|20|1", "VerticalPortal|0|1|0|0|0|0|@7|0|@-1|0|1|10|False" });
-        File.WriteAllLines(Path.Combine(run.DataFolder, "Levels", "Ridge.txt"), new[] { "LevelData|0|2|A|40|0|0|B|60|0|0", "Spawn|0|2|0|0|0|0|@0|0|1",
-            "SignGroupBounds|-10|-2|0|0|0|0|@1|0|20|12", "SignGroupBounds|-10|-2|0|0|0|0|@2|1|30|12", "SignFiller|-10|-1|0|0|0|0|@3|1|30|1",
-            "VerticalPortal|0|4|0|0|0|0|@4|1|@-1|1|1|10|False", "SignFiller|-1|3|0|0|0|0|@5|1|3|1", "Trigger|5|0.5|0|0|0|0|@6|1|1|1|False|False|@7",
-            "DoorPortal|6|1|0|0|0|0|@7|1|@9|True|0|10|False", "DoorPortal|12|1|0|0|0|0|@8|1|@9|False|0|10|False", "Link|0|0|0|0|0|0|@9|1|@7|@8" });
+        run.WriteLevel("Meadow", "LevelData|0|1|Group|0|0|0\nSpawn|0|2|0|0|0|0|@0|0|1\nSignGroupBounds|-10|-2|0|0|0|0|@1|0|20|12\n" +
+            "SignFiller|-10|-1|0|0|0|0|@2|0|20|1\nVerticalPortal|0|1|0|0|0|0|@7|0|@-1|0|1|10|False\n");
+        run.WriteLevel("Ridge", "LevelData|0|2|A|40|0|0|B|60|0|0\nSpawn|0|2|0|0|0|0|@0|0|1\nSignGroupBounds|-10|-2|0|0|0|0|@1|0|20|12\n" +
+            "SignGroupBounds|-10|-2|0|0|0|0|@2|1|30|12\nSignFiller|-10|-1|0|0|0|0|@3|1|30|1\nVerticalPortal|0|4|0|0|0|0|@4|1|@-1|1|1|10|False\n" +
+            "SignFiller|-1|3|0|0|0|0|@5|1|3|1\nTrigger|5|0.5|0|0|0|0|@6|1|1|1|False|False|@7\nDoorPortal|6|1|0|0|0|0|@7|1|@9|True|0|10|False\n" +
+            "DoorPortal|12|1|0|0|0|0|@8|1|@9|False|0|10|False\nLink|0|0|0|0|0|0|@9|1|@7|@8\n");
         run.Run("Game", "frames 2", "press Meadow", "frames 20", "tap S", "frames 5", "axis Vertical 1", "frames 400", "axis Vertical 0", "frames 5", "screen",
             "axis Horizontal 1", "frames 60", "screen", "frames 60", "screen");
         Assert.DoesNotContain("[Exception]", run.Output);

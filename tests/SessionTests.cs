@@ -81,8 +81,7 @@ public class SessionTests
             HostRun run = new HostRun();
             server.Start();
             server.Configure(run);
-            Directory.CreateDirectory(Path.Combine(run.DataFolder, "Levels"));
-            File.Copy(Path.Combine(HostRun.Root, "examples", "SurveyLevel.txt"), Path.Combine(run.DataFolder, "Levels", "SurveyLevel.txt"));
+            run.WriteLevel("SurveyLevel", File.ReadAllText(Path.Combine(HostRun.Root, "examples", "SurveyLevel.txt")));
             run.Run("Editor", OptionsTests.Example("session.txt"));
 
             Assert.Contains("gui: Box       [424, 144, 432 x 432] \"Survey\"", run.Screens[0]);
