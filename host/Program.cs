@@ -87,6 +87,8 @@ static class Program
                 return true;
             case "mouse":
                 string[] xy = rest.Split(' ');
+                if (xy.Length < 2)
+                    throw new ArgumentException("mouse X Y");
                 Input.SetMousePosition(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
                 return true;
             case "click":

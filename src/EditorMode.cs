@@ -207,6 +207,8 @@ public class EditorMode : MonoBehaviour {
     public static void UpdateSelectionNodeTarget() {
         if (instance.selectedSignGroup != null) {
             SelectionNode.SetTarget(instance.selectedSignGroup.transform, Vector3.zero);
+        } else if (instance.selectedProps.Length == 0) {
+            SelectionNode.SetTarget(null, Vector3.zero);
         } else {
             Vector3 position = Vector3.zero;
             Vector3 add      = Vector3.zero;
@@ -377,7 +379,7 @@ public class EditorMode : MonoBehaviour {
             }
 
             RaycastHit2D raycastReturn = Physics2D.Raycast(editCamera.ScreenToWorldPoint(InputManager.mousePosition), Vector2.zero);
-            Collider2D[] hitColliders = Physics2D.OverlapCircleAll(raycastReturn.point, 0.5f);
+            Collider2D[] hitColliders = raycastReturn.collider != null ? Physics2D.OverlapCircleAll(raycastReturn.point, 0.5f) : new Collider2D[0];
             for (int i = 0; i < hitColliders.Length; i++) {
                 if (hitColliders[i].tag == "Prop") {
                     if (Input.GetKey(KeyCode.LeftShift)) {
@@ -422,7 +424,9 @@ public class EditorMode : MonoBehaviour {
     void ObjectDeleter() {
         if (selectedProps.Length > 0 && Input.GetKeyDown(KeyCode.X)) {
             SelectionNode.SetTarget(null, Vector3.zero);
-            Level.DeletePropCurrentLevel(selectedProps[0]);
+            for (int i = 0; i < selectedProps.Length; i++) {
+                Level.DeletePropCurrentLevel(selectedProps[i]);
+            }
             selectedProps = new Prop[0];
         }
     }

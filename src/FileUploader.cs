@@ -17,7 +17,10 @@ public class FileUploader : MonoBehaviour {
 		}
 		try
 		{
-			var response = new WebClient().UploadData(url, "PUT", encodedBytes);
+			using (var client = new WebClient())
+			{
+				var response = client.UploadData(url, "PUT", encodedBytes);
+			}
 
 		}
 		catch (WebException ex)

@@ -119,8 +119,6 @@ public class GameManager : MonoBehaviour
 	{
 		if (state == GameMode.editor)
 		{
-			SetGameState (GameState.editing);
-
 			CameraFollow.DisableGO();
 
 			if (currentGameMode == GameMode.play)
@@ -140,6 +138,7 @@ public class GameManager : MonoBehaviour
 				}
 
 			}
+			SetGameState (GameState.editing);
 
             Hands.DetachAll();
 			Level.DeactivateCreatedPropsCurrentLevel();
@@ -380,11 +379,11 @@ public class GameManager : MonoBehaviour
     public static Prop[] LoadLevel (LevelObject newLevel, levelLoadConfig config)
 	{
         // IF: The level is currently being loaded or unloaded OR the levelQueue is not empty AND the next
-        //     level to be loaded/unloaded is not this level. 
+        //     operation is not the load of this level. 
         if (Level.IsLoadingLevel() ||
             Level.IsUnloadingLevel() || (
             levelOperationQueue.Count > 0 &&
-            levelOperationQueue.Peek().levelName != newLevel.levelName)
+            (levelOperationQueue.Peek().levelName != newLevel.levelName || levelOperationQueue.Peek().operation != LevelOperation.Operation.load))
         )
 		{
             levelOperationQueue.Enqueue(new LevelOperation(newLevel.levelName, LevelOperation.Operation.load));
@@ -452,12 +451,12 @@ public class GameManager : MonoBehaviour
 
 	public static void UnloadLevel (string levelName, levelUnloadConfig config)
 	{
-		// Question: if currently loading/unloading, or level op queue is not empty AND the next level to be 
-        //           loaded/unloaded is not this one.
+		// Question: if currently loading/unloading, or level op queue is not empty AND the next operation is 
+        //           not the unload of this one.
         if (Level.IsLoadingLevel() ||
             Level.IsUnloadingLevel() || (
             levelOperationQueue.Count > 0 &&
-            levelOperationQueue.Peek().levelName != levelName)
+            (levelOperationQueue.Peek().levelName != levelName || levelOperationQueue.Peek().operation != LevelOperation.Operation.unload))
             )
 		{
             levelOperationQueue.Enqueue(new LevelOperation(levelName, LevelOperation.Operation.unload));

@@ -324,13 +324,18 @@ public class Level
 	{
 		prop.Activate(false);
 		levelList[currentLevel].props = Utilities.RemoveElement(levelList[currentLevel].props, prop);
-		if (prop.GetType().BaseType == typeof(Sign))
+		if (prop.GetType().BaseType == typeof(Sign) || prop.GetType().BaseType == typeof(Portal))
 		{
 			levelList[currentLevel].signProps = Utilities.RemoveElement(levelList[currentLevel].signProps, (Sign)prop);
 		}
 		else if (prop.GetType() == typeof(NonResetZone))
 		{
 			levelList[currentLevel].nonResetZones = Utilities.RemoveElement(levelList[currentLevel].nonResetZones, (NonResetZone)prop);
+		}
+		else if (prop.GetType().IsSubclassOf(typeof(Actionable)))
+		{
+			levelList[currentLevel].DOCollisionList = Utilities.RemoveElement(levelList[currentLevel].DOCollisionList, ((Actionable)prop).myDynamicObject);
+			levelList[currentLevel].DOUpdateList = Utilities.RemoveElement(levelList[currentLevel].DOUpdateList, ((Actionable)prop).myDynamicObject);
 		}
 		PropID.FreePropID(prop.propID);
 		levelList[currentLevel].signGroups[prop.signGroupID].RemoveProp(prop);
@@ -542,7 +547,7 @@ public class Level
 		}
 		if (activateProps)
 		{
-			ActivateCreatedPropsCurrentLevel();
+			newLevel.ActivateProps();
 		}
 		if (newLevel.puzzleCamAnchor == null)
 		{
@@ -625,7 +630,8 @@ public class Level
 		SetLevelData(newLevel.name, levelObject.levelData);
 		if (activateProps)
 		{
-			ChangeSignGroup(newLevel.spawn.signGroupID);
+			if (newLevel.spawn)
+				ChangeSignGroup(newLevel.spawn.signGroupID, newLevel.name);
 			newLevel.ActivateProps();
 		}
 		if (setAsCurrentLevel)
@@ -742,7 +748,6 @@ public class Level
 		cancelLevelOperation = false;
 
 		Level levelToUnload = levelList[levelName];
-		levelList.Remove(levelName);
 
 		for (int i = 0; i < levelToUnload.props.Length; i++)
 		{
@@ -755,6 +760,7 @@ public class Level
 			currentLevel = string.Empty;
 			currentSignGroup = 0;
 		}
+		levelList.Remove(levelName);
 		isUnloadingLevel = false;
 	}
 

@@ -29,6 +29,11 @@ public class MyEditorGUI : MonoBehaviour
 		guis = Utilities.AddElementToArray (guis, this);
 	}
 
+	void OnDestroy ()
+	{
+		guis = Utilities.RemoveElement (guis, this);
+	}
+
 	public virtual void GUIContents ()
 	{
 	}

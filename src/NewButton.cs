@@ -45,7 +45,7 @@ public class NewButton : MyEditorGUI
 		{
 			fileName = GUI.TextField (new Rect (scw * 0.5f - sch * 0.2f, sch * 0.5f, sch * 0.4f, sch * 0.05f), fileName, MAXFILELENGTH);
 			
-			if (GUI.Button (new Rect (scw * 0.5f - sch * 0.2f, sch * 0.55f, sch * 0.2f, sch * 0.05f), "CREATE") && fileName.Length > MINFILELENGTH)
+			if (GUI.Button (new Rect (scw * 0.5f - sch * 0.2f, sch * 0.55f, sch * 0.2f, sch * 0.05f), "CREATE") && fileName.Replace ("\r", string.Empty).Trim ().Length > MINFILELENGTH)
 			{
 				fileName = fileName.Replace ("\r", string.Empty).Trim ();
 				changed = true;

@@ -9,4 +9,8 @@ public class Objectt : MonoBehaviour
 	{
 		createdObjects = Utilities.AddElementToArray(createdObjects, this);
 	}
+	protected virtual void OnDestroy()
+	{
+		createdObjects = Utilities.RemoveElement(createdObjects, this);
+	}
 }

@@ -147,7 +147,7 @@ public class Session {
     private string currentLevelSessionFileName = string.Empty;
 
 	[XmlIgnore]
-	private string dateTimeFormat = "ddMMhhmm";
+	private string dateTimeFormat = "ddMMHHmm";
 
 	public Session() {
         if (!Directory.Exists(savePath)) {

@@ -274,6 +274,19 @@ public class SignGroup : MonoBehaviour
             if(prop.GetType() == typeof(SignGroupBounds))
             {
                 bounds = Utilities.RemoveElement(bounds, (SignGroupBounds)prop);
+
+                xMin = xMax = yMin = yMax = null;
+                for (int i = 0; i < bounds.Length; i++)
+                {
+                    if (xMin == null || bounds[i].GetXMin < xMin.GetXMin)
+                        xMin = bounds[i];
+                    if (xMax == null || bounds[i].GetXMax > xMax.GetXMax)
+                        xMax = bounds[i];
+                    if (yMin == null || bounds[i].GetYMin < yMin.GetYMin)
+                        yMin = bounds[i];
+                    if (yMax == null || bounds[i].GetYMax > yMax.GetYMax)
+                        yMax = bounds[i];
+                }
             }
             else
             {

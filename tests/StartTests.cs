@@ -12,5 +12,9 @@ public class StartTests
         run.Run("MainMenu", "frames 1", "send MainMenu Quit", "frames 5", "screen");
         Assert.Contains("== end (frame 2, quit)", run.Output);
         Assert.Empty(run.Screens);
+
+        run.Run("MainMenu", "frames 1", "mouse 5", "screen");
+        Assert.Equal(2, run.ExitCode);
+        Assert.Contains(":2: mouse X Y", run.Output);
     }
 }
