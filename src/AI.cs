@@ -24,7 +24,7 @@ public class AI : Prop
     {
         base.Activate(activate);
         GetComponent<Rigidbody2D>().isKinematic = !activate;
-        canMove = true;
+        canMove = activate;
         startPos = transform.position.x;
     }
 

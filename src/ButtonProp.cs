@@ -73,11 +73,11 @@ public class ButtonProp : Actionable
             {
                 if (!gettingLinkProp)
                 {
-                    StartCoroutine(GetPropToLink());
+                    StartCoroutine("GetPropToLink");
                 }
                 else
                 {
-                    StopCoroutine(GetPropToLink());
+                    StopCoroutine("GetPropToLink");
                 }
                 gettingLinkProp = !gettingLinkProp;
             }

@@ -135,6 +135,7 @@ public class CameraFollow : MonoBehaviour
             dof.aperture = Mathf.Lerp(startAperture, value, Mathf.Clamp01((Time.time - startTime) / duration));
             yield return null;
         }
+        dof.aperture = value;
     }
 
 
@@ -230,8 +231,7 @@ public class CameraFollow : MonoBehaviour
 
         Quaternion startRot = target.rotation;
         Quaternion endRot = trans.rotation;
-        targetRotation = trans;
-        targetRotation.rotation = target.rotation;
+        targetRotation = transform;     // the camera holds the fading rotation itself, then copies the reference's
 
         float startTime = Time.time;
 
@@ -240,11 +240,12 @@ public class CameraFollow : MonoBehaviour
             float percentAlongCurve = curve.Evaluate(((Time.time - startTime) / fade));
             targetRotation.rotation = Quaternion.Slerp(startRot, endRot, percentAlongCurve);
 
-            if (targetRotation.rotation == trans.rotation)
+            if (targetRotation.rotation == endRot)
                 break;
 
             yield return null;
         }
+        targetRotation = trans;
 
         Debug.Log("Heyo");
     }
@@ -294,7 +295,7 @@ public class CameraFollow : MonoBehaviour
         // Lerp current offset toward config offset
         if (targetConfig != null)
         {
-            if (targetConfig.offset != offset)
+            if (targetConfig.offset != offset || targetConfig.offsetLookat != offsetLookat)
             {
 
                 float percent = PlayerMoveBetween.percentAlong;

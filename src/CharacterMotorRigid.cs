@@ -55,7 +55,8 @@ public class CharacterMotorRigid : MonoBehaviour
         }
         if (InputManager.GetButtonUp("MoveRight") || InputManager.GetButtonUp("MoveLeft"))
         {
-            movementAvailable = false;
+            movementAvailable = InputManager.GetButton("MoveLeft") || InputManager.GetButton("MoveRight");
+            moveVector.z = InputManager.GetButton("MoveLeft") ? -1f : 1f;
         }
         // JUMP PHYSICS
         if (Input.GetKeyDown(KeyCode.Space))

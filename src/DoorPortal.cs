@@ -53,7 +53,7 @@ public class DoorPortal : Portal
             if (GUI.Button(new Rect(sch * triggerIgnoreWidth, sch * doorExitThreshold, sch * 0.25f, sch * 0.05f), link ? link.name : "None"))
             {
                 gettingLinkProp = true;
-                StartCoroutine(GetPropToLink());
+                StartCoroutine("GetPropToLink");
             }
         }
 
@@ -62,7 +62,7 @@ public class DoorPortal : Portal
             if (GUI.Button(new Rect(sch * triggerIgnoreWidth, sch * doorExitThreshold, sch * 0.25f, sch * 0.05f), "..."))
             {
                 gettingLinkProp = false;
-                StopCoroutine(GetPropToLink());
+                StopCoroutine("GetPropToLink");
             }
         }
 
@@ -99,7 +99,10 @@ public class DoorPortal : Portal
             currentSpeed = Utilities.IntParseFast(data[3]);
         }
 
-        EnableExitSymbol(bool.Parse(data[4]));
+        if (data.Length > 4)
+        {
+            EnableExitSymbol(bool.Parse(data[4]));
+        }
         ChangeDoorDirection(openLeft ? 1 : -1);
 
         SetDoorState(false);

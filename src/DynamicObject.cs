@@ -117,7 +117,7 @@ public class DynamicObject : MonoBehaviour
     // CHECK COLLISION
     // For horizontal raycasts we must consider the effect pushing has on the object we're colliding into.
     // For vertical raycast it is only necessary to check pushing for actors and carried objects
-    // rayLength = 1 + vel because if the current velocity is a value larger than 1 then the object must stop before it
+    // rayLength = 1 + vel past the collider's edge (thickness) because if the current velocity is a value larger than 1 then the object must stop before it
     //-----------------------------------------------------------------------------------------------------------------------------
     private void CheckCollision()
     {
@@ -144,7 +144,7 @@ public class DynamicObject : MonoBehaviour
             {
                 // Bounding box stuff
                 width = myCollider[j].bounds.extents.y * 2; // collider bounds x gives us the extents (half of the size) of the collider, so the total is 2 times that
-                int hitsCount = (int)width * raysPerUnit;
+                int hitsCount = Mathf.Max(1, (int)width * raysPerUnit);    // at least the two edge rays
                 thickness = myCollider[j].bounds.extents.x;
 
                 for (int i = 0; i < hitsCount + 1; i++)
@@ -160,7 +160,7 @@ public class DynamicObject : MonoBehaviour
                     else if (i == hitsCount) // Last ray so we subtract skin threshold
                         origin.y -= skinThreshold;
 
-                    hitCount = Physics2D.RaycastNonAlloc(origin, new Vector2(sign, 0), hits, 1, (int)(sign == 1 ? right : left), transform.position.z + 1, transform.position.z - 1);     // Already tested this function with list instead of array, results were slower
+                    hitCount = Physics2D.RaycastNonAlloc(origin, new Vector2(sign, 0), hits, 1 + thickness + Mathf.Abs(velX), (int)(sign == 1 ? right : left), transform.position.z + 1, transform.position.z - 1);     // Already tested this function with list instead of array, results were slower
 
                     if (hitCount > 0)
                         Debug.DrawRay(origin, new Vector2(sign, 0) * hits[0].distance, sign == -1 ? Color.magenta : Color.blue);
@@ -248,7 +248,7 @@ public class DynamicObject : MonoBehaviour
             {
                 // Bounding box stuff
                 width = myCollider[j].bounds.extents.x * 2; // collider bounds x gives us the extents (half of the size) of the collider, so the total is 2 times that
-                int hitsCount = (int)width * raysPerUnit;
+                int hitsCount = Mathf.Max(1, (int)width * raysPerUnit);    // at least the two edge rays
                 thickness = myCollider[j].bounds.extents.y;
 
                 for (int i = 0; i < hitsCount + 1; i++)
@@ -264,7 +264,7 @@ public class DynamicObject : MonoBehaviour
                     else if (i == hitsCount) // Last ray so we subtract skin threshold
                         origin.x -= skinThreshold;
 
-                    hitCount = Physics2D.RaycastNonAlloc(origin, new Vector2(0, sign), hits, 1, (int)(sign == 1 ? up : down), transform.position.z + 1, transform.position.z - 1);     // Already tested this function with list instead of array, results were slower
+                    hitCount = Physics2D.RaycastNonAlloc(origin, new Vector2(0, sign), hits, 1 + thickness + Mathf.Abs(velY), (int)(sign == 1 ? up : down), transform.position.z + 1, transform.position.z - 1);     // Already tested this function with list instead of array, results were slower
 
                     if (hitCount > 0)
                         Debug.DrawRay(origin, new Vector2(0, sign) * hits[0].distance, sign == -1 ? Color.magenta : Color.blue);

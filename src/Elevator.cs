@@ -162,7 +162,7 @@ public class Elevator :  Actionable {
             }
             GUI.EndScrollView();
 
-            if (GUI.Button(new Rect(sch * 0.02f, sch * 0.4f, sch * 0.05f, sch * 0.05f), "+"))
+            if (GUI.Button(new Rect(sch * 0.02f, sch * 0.4f, sch * 0.05f, sch * 0.05f), "+") && landingSpots.Length < landingZones.Length)
             {
                 CreateLandingZone(0);
             }

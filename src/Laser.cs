@@ -86,6 +86,11 @@ public class Laser : Actionable
                     }
                 }
             }
+            else
+            {
+                spriteRenderer.size = new Vector2(maxDistance + laserLineOffset.x, 1f);
+                laserEnd.position = new Vector3(laserOrigin.position.x + dir.x * maxDistance + laserEndOffset.x, laserOrigin.position.y + dir.y * maxDistance, laserEnd.position.z);
+            }
         }
     }
 

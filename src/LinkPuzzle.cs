@@ -139,6 +139,7 @@ public class LinkPuzzle : Link
 		portalB.SetDoorState( true );
 
 		link.breakable = breakable;
+		link.SetLinkMode( linkMode );
 		link.inUse = true;
 	}
 

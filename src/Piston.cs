@@ -100,6 +100,13 @@ public class Piston : Actionable
         soundEvent.start();
     }
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        soundEvent.stop(STOP_MODE.IMMEDIATE);
+        soundEvent.release();
+    }
+
     public override void Activate(bool activate)
     {
         base.Activate(activate);

@@ -34,6 +34,7 @@ public class PlayerMoveBetween : MonoBehaviour
         trans = transform;
         minHSpeed = 3f;
         moveBetween = false;
+        climbBetween = false;
         shootBetween = false;
         fallBetween = false;
     }

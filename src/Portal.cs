@@ -31,6 +31,7 @@ public class Portal : Sign
     protected bool doorUnlocked;
     public Transform doorSprite;
     bool hovering;
+    Coroutine hoverRoutine;
 
     protected static Portal[] portals = new Portal[0];
     protected static DoorPortal[] doorPortals = new DoorPortal[0];
@@ -97,7 +98,7 @@ public class Portal : Sign
     {
         if (!hovering)
         {
-            StartCoroutine(Hover(trans, distance));
+            hoverRoutine = StartCoroutine(Hover(trans, distance));
         }
     }
 
@@ -110,7 +111,8 @@ public class Portal : Sign
             {
                 link.PrepareToBreak(false);
             }
-            StopCoroutine("Hover");
+            StopCoroutine(hoverRoutine);
+            hovering = false;
         }
     }
 

@@ -35,6 +35,12 @@ public class Spawn : Prop
     public override void SetParameters(string[] data)
     {
         id = Utilities.IntParseFast(data[0]);
+        // the loaded id is taken: keep the counter and the free ids from giving it again
+        unusedSpawnID = Utilities.RemoveElement(unusedSpawnID, id);
+        if (id > spawnCount)
+        {
+            spawnCount = id;
+        }
     }
 
     public override string GetInfo()

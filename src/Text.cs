@@ -25,7 +25,7 @@ public class Text : Prop
     public override void PropertiesGUI(float scw, float sch)
     {
         this.displayOnStart = GUI.Toggle(new Rect(0 * scw, 0.06f * sch, 0.3f * sch, 0.05f * sch), displayOnStart, "Display On Start");
-        this.text = GUI.TextArea(new Rect(0f, 0.1f * sch, 0.4f * sch, 0.3f * sch), this.text);
+        this.text = GUI.TextArea(new Rect(0f, 0.1f * sch, 0.4f * sch, 0.3f * sch), this.text).Replace(LevelSave.paramSepChar.ToString(), string.Empty);
         if (this.text != this.textMesh.text)
             this.textMesh.text = this.text;
         

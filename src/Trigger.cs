@@ -129,7 +129,7 @@ public class Trigger : Actionable
                 }
                 if (GUI.Button(new Rect(0.3f * sch, labelRect.y, 0.05f * sch, labelRect.height), "x"))
                 {
-                    if (linkProp[i].GetType() == typeof(Actionable))
+                    if (linkProp[i].GetType().IsSubclassOf(typeof(Actionable)))
                     {
                         Actionable tempActionable = (Actionable)linkProp[i];
                         tempActionable.ClearLink(this);
@@ -143,9 +143,9 @@ public class Trigger : Actionable
             if (GUI.Button(new Rect(0 * scw, 0.22f * sch + 0.05f * sch * linkProp.Length, 0.25f * sch, 0.05f * sch), (!gettingLinkProp) ? "Add" : "..."))
             {
                 if (gettingLinkProp == false)
-                    StartCoroutine(GetPropToLink());
+                    StartCoroutine("GetPropToLink");
                 else
-                    StopCoroutine(GetPropToLink());
+                    StopCoroutine("GetPropToLink");
 
                 gettingLinkProp = !gettingLinkProp;
             }
@@ -161,8 +161,13 @@ public class Trigger : Actionable
         isLever = bool.Parse(data[2]);
         leverSprite.gameObject.SetActive(isLever);
         keyEffect = bool.Parse(data[3]);
+        int first = 4;
+        if (data.Length > 4 && bool.TryParse(data[4], out isWorldLever))
+        {
+            first++;
+        }
 
-        for (int i = 4; i < data.Length; i++)
+        for (int i = first; i < data.Length; i++)
         {
             if (data[i].Contains(LevelSave.propIDIdentifier.ToString()))
             {
@@ -209,7 +214,7 @@ public class Trigger : Actionable
             }
         }
         return base.GetInfo() + paramSep + width + paramSep + height +
-            paramSep + isLever + paramSep + keyEffect + linkData;
+            paramSep + isLever + paramSep + keyEffect + paramSep + isWorldLever + linkData;
     }
 
     public IEnumerator GetPropToLink()

@@ -104,7 +104,8 @@ public class EditorTests
         HostRun run = new HostRun();
         run.Run("Editor", EditorScript.Script(EditorScript.New("Select"), EditorScript.Place("Crate", 5, 3), EditorScript.Place("Door", 8, 3),
             EditorScript.Select(5, 3), new[] { "screen", "hold LeftShift" }, EditorScript.Select(8, 3), new[] { "screen" },
-            EditorScript.Select(5, 3), new[] { "release LeftShift", "screen", "tap A", "frames 2", "screen" }));
+            EditorScript.Select(5, 3), new[] { "release LeftShift", "screen", "tap A", "frames 2", "screen" },
+            EditorScript.Select(5, 3), new[] { "hold LeftShift" }, EditorScript.Select(5, 3), new[] { "release LeftShift", "screen" }));
         string[] screens = run.Screens;
         Assert.Equal("selected: Crate_3", EditorScript.Line(screens[0], "selected:"));
         foreach (string shown in new[] { "\"Crate_3   PID: 3\"", "\"   SGID: 0\"", "\"Position: (5.0, 3.0, 0.0)\"", "\"Rotation: (0.0, 0.0, 0.0)\"", "\"No properties\"" })
@@ -114,6 +115,8 @@ public class EditorTests
         Assert.Equal("selected: Door_4", EditorScript.Line(screens[2], "selected:"));
         Assert.Contains("\"Open Right\" off", screens[2]);
         Assert.Equal("selected: Spawn_0, SignGroupBounds_1, PuzzleCamAnchor_2, Crate_3, Door_4", EditorScript.Line(screens[3], "selected:"));
+        Assert.Null(EditorScript.Line(screens[4], "selected:"));
+        Assert.DoesNotContain("Exception", run.Output);
     }
 
     [Fact]
@@ -124,9 +127,10 @@ public class EditorTests
             EditorScript.Select(5, 3), new[] { "hold W", "axis Mouse X 0.043", "axis Mouse Y 0.02", "frames 3", "screen",
                 "axis Mouse X 0", "axis Mouse Y 0", "release W", "frames 2", "tap E", "frames 2", "screen", "tap Q", "frames 2", "tap Q", "frames 2", "screen" },
             EditorScript.Select(9, 3), new[] { "tap E", "frames 2", "screen", "tap X", "frames 2", "screen" },
-            EditorScript.Place("Elevator", 12, 3), EditorScript.Press("Landing Spot_0  0", "+", "Landing Spot_1  0"), new[] { "tap X", "frames 2" },
+            EditorScript.Place("Elevator", 12, 3), EditorScript.Press("Landing Spot_0  0", "+", "+", "+", "+", "+", "Landing Spot_1  0"), new[] { "tap X", "frames 2" },
             EditorScript.Place("Elevator", 12, 3), new[] { "screen" }, EditorScript.Place("Crate", 15, 3), new[] { "tap X", "frames 2" },
-            EditorScript.Place("Crate", 15, 3), EditorScript.Save));
+            EditorScript.Place("Crate", 15, 3), EditorScript.Place("SignGroupBounds", 12, 8), new[] { "tap X", "frames 2" }, EditorScript.Save,
+            EditorScript.Press("play"), new[] { "frames 12", "screen" }));
         string[] screens = run.Screens;
         Assert.Contains("prop Wall_3 at (6.29, 3.6, 0) sg 0", screens[0]);
         Assert.Contains("prop Wall_3 at (6, 4, 0) rotated 270 sg 0", screens[1]);
@@ -140,7 +144,9 @@ public class EditorTests
         Assert.DoesNotContain("Door", file);
         Assert.Contains("\"Landing Spot_0  0\"", screens[5]);
         Assert.Equal("0|0", EditorScript.Params(file, "Elevator"));
+        Assert.StartsWith("LevelData|0|1|Group|2|2|0\n", file);
         Assert.Contains("\nCrate|13|1|", file);
+        Assert.Contains("Crate_5 at (15, 2.1, 0)", screens[6]);
         Assert.DoesNotContain("Exception", run.Output);
     }
 }
@@ -199,24 +205,24 @@ public class EditorPropertiesTests
             EditorScript.Place("Elevator", 8, 2), EditorScript.Place("ButtonProp", 11, 2), EditorScript.Place("Piston", 14, 2),
             EditorScript.Place("DoorPortal", 3, 6), EditorScript.Place("DoorPortal", 9, 6),
             EditorScript.Select(8, 2), EditorScript.Press("Landing Spot_0  0", "+", ">"),
-            EditorScript.Select(2, 2), EditorScript.Press("lever", "key effect", "Add"), EditorScript.Select(5, 2), EditorScript.Press("Add"), EditorScript.Select(8, 2),
+            EditorScript.Select(2, 2), EditorScript.Press("lever", "is world", "key effect", "Add"), EditorScript.Select(5, 2), EditorScript.Press("Add"), EditorScript.Select(8, 2),
             EditorScript.At(1118, 572.4f), EditorScript.Press("Landing Spot_0  0", "Landing Spot_1  1", "Back"), new[] { "screen" },
             EditorScript.Select(11, 2), EditorScript.Press("is world", "Add"), EditorScript.Select(14, 2),
             EditorScript.Select(9, 6), EditorScript.Press("Open left", "None"), EditorScript.Select(3, 6), new[] { "screen" }, EditorScript.Save,
             EditorScript.Press("Load", "Links"), EditorScript.Select(2, 2), new[] { "screen" }, EditorScript.Select(3, 6), new[] { "screen" }));
         string[] screens = run.Screens;
-        foreach (string shown in new[] { "\"LEVER\"", "\"KEY EFFECT\"", "\"Door_4\"", "\"Elevator_5\"", "\"Add\"" })
+        foreach (string shown in new[] { "\"LEVER\"", "\"IS WORLD\"", "\"KEY EFFECT\"", "\"Door_4\"", "\"Elevator_5\"", "\"Add\"" })
             Assert.Contains(shown, screens[0]);
         Assert.Contains("\"Link_10\"", screens[1]);
         Assert.Contains("prop Link_10 at (0, 0, 0) sg 0 linkMode=normal portalA=DoorPortal_9 portalB=DoorPortal_8", screens[1]);
         string file = EditorScript.LevelFile(run, "Links");
-        Assert.Equal("1|1|True|True|@4|@5|1", EditorScript.Params(file, "Trigger"));
+        Assert.Equal("1|1|True|True|True|@4|@5|1", EditorScript.Params(file, "Trigger"));
         Assert.Equal("0|0|1", EditorScript.Params(file, "Elevator"));
         Assert.Equal("True|@7", EditorScript.Params(file, "ButtonProp"));
         Assert.Contains("|@8|0|@10|True|0|10|False\n", file);
         Assert.Contains("|@9|0|@10|False|0|10|False\n", file);
         Assert.Equal("@9|@8", EditorScript.Params(file, "Link"));
-        foreach (string shown in new[] { "\"Trigger_3   PID: 3\"", "\"LEVER\"", "\"Door_4\"", "\"Elevator_5\"" })
+        foreach (string shown in new[] { "\"Trigger_3   PID: 3\"", "\"LEVER\"", "\"IS WORLD\"", "\"Door_4\"", "\"Elevator_5\"" })
             Assert.Contains(shown, screens[2]);
         Assert.Contains("\"Link_10\"", screens[3]);
         Assert.Contains("prop DoorPortal_8 at (3, 6, 0) sg 0 mode=normal doorUnlocked=True", screens[3]);
@@ -276,14 +282,19 @@ public class EditorLevelTests
     public void LoadListsTheCreatedLevelsAndMovesTheCameraToTheSpawn()
     {
         HostRun run = new HostRun();
-        run.WriteLevel("Far", "LevelData|1|1|Group|0|0|0\nSpawn|7|4|0|0|0|0|@0|0|1\nSignGroupBounds|0|0|0|0|0|0|@1|0|4|4\nCrate|3|1|0|0|0|0|@2|0\n");
+        // A spawn id left free (2) and a door portal written without its exit symbol.
+        run.WriteLevel("Far", "LevelData|1|1|Group|0|0|0\nSpawn|2|4|0|0|0|0|@3|0|3\nSpawn|7|4|0|0|0|0|@0|0|1\nSignGroupBounds|0|0|0|0|0|0|@1|0|4|4\n" +
+            "Crate|3|1|0|0|0|0|@2|0\nDoorPortal|5|1|0|0|0|0|@4|0|@-1|True|0|10\n");
         run.WriteLevel("Near", "LevelData|0|1|Group|0|0|0\nSpawn|1|1|0|0|0|0|@0|0|1\n");
-        run.Run("Editor", EditorScript.Script(new[] { "frames 2" }, EditorScript.Press("Load"), new[] { "screen" }, EditorScript.Press("Far"), new[] { "screen" }));
+        run.Run("Editor", EditorScript.Script(new[] { "frames 2" }, EditorScript.Press("Load"), new[] { "screen" }, EditorScript.Press("Far"), new[] { "screen" },
+            EditorScript.Place("Spawn", 4, -3), new[] { "screen" }));
         Assert.Contains("\"Cancel\"", run.Screens[0]);
         Assert.Contains("Button    [0, 360, 288 x 36] \"Far\"", run.Screens[0]);
         Assert.Contains("Button    [0, 396, 288 x 36] \"Near\"", run.Screens[0]);
         Assert.Contains("level: Far (current, sign group 0)  working file: Far.txt", run.Screens[1]);
         Assert.Contains("prop Crate_2 at (3, 1, 0) sg 0", run.Screens[1]);
+        Assert.Contains("prop DoorPortal_4 at (5, 1, 0) sg 0 mode=normal doorUnlocked=False inTransit=False openLeft=True", run.Screens[1]);
+        Assert.Contains("prop Spawn_6 at (11, 1, 0) sg 0 id=4", run.Screens[2]);
         Assert.Contains("camera: Camera at (7, 4, -10) size 10", run.Screens[1]);
         Assert.DoesNotContain("\"Near\"", run.Screens[1]);
     }
@@ -314,8 +325,9 @@ public class EditorLevelTests
     public void PlaySavesAndPlaysTheLevelAndEditorReloadsTheWorkingFile()
     {
         HostRun run = new HostRun();
-        run.Run("Editor", EditorScript.Script(EditorScript.New("Play"), EditorScript.Place("Crate", 5, 3),
-            EditorScript.Press("play"), new[] { "frames 30", "screen" }, EditorScript.Press("editor"), new[] { "screen" }));
+        run.Run("Editor", EditorScript.Script(EditorScript.New("Play"), EditorScript.Place("Crate", 5, 3), EditorScript.Place("AI", 9, 1),
+            EditorScript.Press("play"), new[] { "frames 30", "screen" }, EditorScript.Press("editor"), new[] { "screen" },
+            EditorScript.Press("play"), new[] { "tap Alpha0", "frames 5" }, EditorScript.Press("editor"), new[] { "screen" }));
         string[] screens = run.Screens;
         Assert.Contains("mode: play  state: playing", screens[0]);
         Assert.Contains("Button    [568, 72, 144 x 36] \"editor\"", screens[0]);
@@ -323,7 +335,11 @@ public class EditorLevelTests
         Assert.DoesNotContain("prop Crate_3 at (5, 3, 0)", screens[0]);
         Assert.Contains("mode: editor  state: editing", screens[1]);
         Assert.Contains("prop Crate_3 at (5, 3, 0) sg 0", screens[1]);
+        Assert.Contains("canMove=True", screens[0]);
+        Assert.Contains("prop AI_4 at (9, 1, 0) sg 0 canMove=False", screens[1]);
         Assert.Contains("camera: Camera at (0, 0, -10)", screens[1]);
+        // Key 0 went back to the start scene: its editor GUIs are drawn once, not beside the destroyed ones.
+        Assert.Single(screens[2].Split('\n'), l => l.EndsWith("\"CurrentSignGroup: Group\""));
         Assert.Contains("\nCrate|3|1|0|0|0|0|@3|0\n", EditorScript.LevelFile(run, "Play"));
     }
 }

@@ -15,7 +15,7 @@ public class LevelFileTests
         "Elevator|10|1|0|0|0|0|@14|0|0|0|1\nExit|11|3|0|0|0|0|@15|0|True\nFiller|12|1|0|0|0|0|@16|0|1|2\nJumpPad|1|5|0|0|0|0|@17|0|17.5\n" +
         "Key|2|5|0|0|0|0|@18|0|True\nLaser|3|5|0|0|0|0|@19|0|False\nPlatform|4|5|0|0|0|0|@20|0|2|True|False\nPrompt|5|5|0|0|0|0|@21|0|1|True\n" +
         "SignFiller|6|7|0|0|0|0|@22|0|1|2\nSignInnerCorner|7|5|0|0|0|0|@23|0\nStairs|8|5|0|0|0|0|@24|0\nText|9|5|0|0|0|0|@25|0|Hello world|False\n" +
-        "Trigger|10|7|0|0|0|0|@26|0|1|1|True|True|@11|@14|1\nDoorPortal|4|8|0|0|0|0|@27|0|@28|False|0|10|True\nLink|0|0|0|0|0|0|@28|0|@27|@12\n" +
+        "Trigger|10|7|0|0|0|0|@26|0|1|1|True|True|True|@11|@14|1\nDoorPortal|4|8|0|0|0|0|@27|0|@28|False|0|10|True\nLink|0|0|0|0|0|0|@28|0|@27|@12\n" +
         "VerticalPortal|12|5|0|0|0|0|@29|0|@-1|1|1|10|True\nWall|1|8|0|0|0|90|@30|0|2|1\nAIBrain|2|9|0|0|0|0|@31|0\nAIPathNode|3|9|0|0|0|0|@32|0\n" +
         "SignGroupBounds|-2|-2|0|0|0|0|@33|1|4|4\nCrate|1|0|0|0|0|0|@34|1\nSignFiller|-1|-1|0|0|0|0|@35|1|3|1\n";
 

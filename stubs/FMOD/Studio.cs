@@ -15,6 +15,12 @@ namespace FMOD
 
 namespace FMOD.Studio
 {
+    public enum STOP_MODE
+    {
+        ALLOWFADEOUT,
+        IMMEDIATE,
+    }
+
     // A mixer bus: keeps its fader level (starts at 1) and its mute (starts off).
     public class Bus
     {
@@ -85,7 +91,7 @@ namespace FMOD.Studio
         // Stand-in only: the event path the instance was created from (as given, possibly empty).
         public string Path { get; }
 
-        // Stand-in only: whether start() has been called.
+        // Stand-in only: whether start() has been called since the last stop().
         public bool Started { get; private set; }
 
         // Stand-in only: what RuntimeManager.AttachInstanceToGameObject attached the instance to (null if nothing).
@@ -107,6 +113,18 @@ namespace FMOD.Studio
         {
             Started = true;
             FMODUnity.RuntimeManager.RecordPlayed(Path, AttachedTransform != null ? AttachedTransform.gameObject : null);
+            return RESULT.OK;
+        }
+
+        public RESULT stop(STOP_MODE mode)
+        {
+            Started = false;
+            return RESULT.OK;
+        }
+
+        // Nothing is held by the stand-in, so there is nothing to free.
+        public RESULT release()
+        {
             return RESULT.OK;
         }
     }
