@@ -17,7 +17,6 @@ namespace FMOD.Studio
 {
     public enum STOP_MODE
     {
-        ALLOWFADEOUT,
         IMMEDIATE,
     }
 
