@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Play mode's jobs (P1-P5) in the Game scene, on the levels that ship with it (Meadow, joined to Ridge by a LinkWorld).</summary>
+/// <summary>Play mode in the Game scene, on the levels that ship with it (Meadow, joined to Ridge by a LinkWorld).</summary>
 public class PlayTests
 {
     /// <summary>The player's position on a screen.</summary>
@@ -23,7 +23,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P1OnALevelMadeInTheEditorTheRunnerLandsStopsAtTheWallAndJumps()
+    public void OnALevelMadeInTheEditorTheRunnerLandsStopsAtTheWallAndJumps()
     {
         // The spawn moved to (2, 4), a floor 6 wide with its top at 2 (its width's ">" clicked five times), a block on it at x 5.
         HostRun run = new HostRun();
@@ -40,7 +40,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P2KeyUnlocksTheDoorOnTheWayToTheCrate()
+    public void KeyUnlocksTheDoorOnTheWayToTheCrate()
     {
         HostRun run = Game("Meadow", "axis Horizontal -1", "frames 30", "axis Horizontal 0", "tap E", "frames 3", "axis Horizontal -1", "frames 150", "screen");
         string screen = run.LastScreen;
@@ -51,7 +51,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P3LaserFailsThenRespawnAtTheCheckPointResetsTheProps()
+    public void LaserFailsThenRespawnAtTheCheckPointResetsTheProps()
     {
         HostRun run = Game("Ridge", "axis Horizontal 1", "frames 140", "screen", "axis Horizontal 0", "send GameManager Respawn", "frames 3", "screen");
         Assert.Contains("state: failedLevel", run.Screens[0]);
@@ -64,7 +64,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P4ChosenLevelCrossesIntoTheLinkedLevelAndKey0GoesBackToTheChoice()
+    public void ChosenLevelCrossesIntoTheLinkedLevelAndKey0GoesBackToTheChoice()
     {
         HostRun run = new HostRun();
         run.Run("Game", "frames 2", "screen", "press Meadow", "frames 10", "screen", "axis Horizontal 1", "frames 240", "screen",
@@ -82,7 +82,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P4ClimbedIntoTheLinkedLevelItsSignGroupIsEnteredAndItsSavedLinkIsJoined()
+    public void ClimbedIntoTheLinkedLevelItsSignGroupIsEnteredAndItsSavedLinkIsJoined()
     {
         // Meadow's vertical portal (prop 7) climbs to Ridge's (prop 4) in Ridge's second sign group, where a Link joins two door portals.
         HostRun run = new HostRun();
@@ -102,7 +102,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P5CameraFollowsThePlayerAndTakesTheCameraSettingsOffset()
+    public void CameraFollowsThePlayerAndTakesTheCameraSettingsOffset()
     {
         HostRun run = Game("Meadow", "frames 60", "screen", "axis Horizontal 1", "frames 45", "axis Horizontal 0", "frames 120", "screen");
         Assert.Contains("camera: CameraFollow at (0, 0.8, -15) perspective offset (0, 0, 15)", run.Screens[0]);

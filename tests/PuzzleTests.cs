@@ -2,7 +2,7 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// Puzzle mode (P6) on levels of two sign groups played from the editor's play button: "Start", the
+/// Puzzle mode on levels of two sign groups played from the editor's play button: "Start", the
 /// player's (x -10 to 6, floor top at 0, a trigger at 3 into door portal A at 5.5 opening left), and
 /// "Island" (placed at x 20, 10 wide, door portal B at its left end opening right). The puzzle camera's
 /// anchor is at (10, 4), zoom 20: world (x, y) is pixel (640 + 18 (x - 10), 360 + 18 (y - 4)).
@@ -32,7 +32,7 @@ public class PuzzleTests
     }
 
     [Fact]
-    public void P6PuzzleModeMovesTheIslandToLinkItsPortalAndThePlayerWalksThroughThem()
+    public void PuzzleModeMovesTheIslandToLinkItsPortalAndThePlayerWalksThroughThem()
     {
         // The island dragged 14 to the left: portal B's node meets portal A's.
         HostRun run = Play(Islands, EditorScript.Script(new[] { "tap F", "frames 2", "screen" }, Drag(910, 342, 658, 342),
