@@ -233,7 +233,7 @@ public class ButtonProp : Actionable
         }
     }
 
-    public override void Function(Objectt callerPropID)
+    public override void Function(Objectt caller)
     {
         if (isWorldButton && actionPressed)
         {

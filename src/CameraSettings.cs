@@ -54,7 +54,7 @@ public class CameraSettings : Prop
         zoomDuration = deZoomDuration;
     }
 
-    public override void Function(Objectt callerPropID, int[] values)
+    public override void Function(Objectt caller, int[] values)
     {
         if (values.Length > 0)
         {

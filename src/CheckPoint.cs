@@ -114,7 +114,7 @@ public class CheckPoint : Prop
         }
     }
 
-    public override void Function(Objectt callerPropID)
+    public override void Function(Objectt caller)
     {
         if (lastCheckPoint != this)
         {

@@ -97,7 +97,7 @@ public class Door : Actionable
         return data;
     }
 
-    public override void Function(Objectt callerPropID)
+    public override void Function(Objectt caller)
     {
         Utilities.DebugLog("DoorFunction");
         if (doorOpen)

@@ -230,7 +230,7 @@ public class Elevator :  Actionable {
         return landingZones[value[0]].transform;
     }
 
-    public override void Function(Objectt callerPropID, int[] values)
+    public override void Function(Objectt caller, int[] values)
     {
         if (values.Length > 0)
         {

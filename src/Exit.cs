@@ -25,7 +25,7 @@ public class Exit : Prop
 
     }
 
-    public override void Function(Objectt callerPropID)
+    public override void Function(Objectt caller)
     {
         if (enableSurvey)
         {

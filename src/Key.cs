@@ -141,7 +141,7 @@ public class Key : Carryable {
         }
     }
 
-    public override void Function(Objectt returnProp)
+    public override void Function(Objectt caller)
     {
         if (destroy)
         {

@@ -120,7 +120,7 @@ public class Laser : Actionable
         }
     }
 
-    public override void Function(Objectt callerPropID)
+    public override void Function(Objectt caller)
     {
         if (isOn)
         {

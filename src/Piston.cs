@@ -469,14 +469,14 @@ public class Piston : Actionable
         skipFirstDelay = defaultSkipFirstDelay;
     }
 
-    public override void Function(Objectt callerPropID)
+    public override void Function(Objectt caller)
     {
-        if (callerPropID.GetType() == typeof(Trigger))
+        if (caller.GetType() == typeof(Trigger))
         {
             canMove = !canMove;
             ClearState();
         }
-        else if (callerPropID.GetType() == typeof(ButtonProp) && isActivated)
+        else if (caller.GetType() == typeof(ButtonProp) && isActivated)
         {
             if (action != Action.none)
             {

@@ -228,11 +228,11 @@ public class Portal : Sign
     /// <summary>
     /// Called from the ButtonProp that the player attacks equipments logic to
     /// </summary>
-    /// <param name="callerPropID"></param>
-    public override void Function(Objectt callerPropID)
+    /// <param name="caller"></param>
+    public override void Function(Objectt caller)
     {
-        Utilities.DebugLog(callerPropID.GetType());
-        if (callerPropID.GetType() == typeof(Sequence))
+        Utilities.DebugLog(caller.GetType());
+        if (caller.GetType() == typeof(Sequence))
         {
         }
         // If attacked by the player, then set off logic for portal to begin moving the player and close, virtual stub so we can use Portal class for vert and door portals but differentiate their logic

@@ -64,7 +64,7 @@ public class Prompt : Prop {
         
     }
 
-    public override void Function(Objectt callerPropID)
+    public override void Function(Objectt caller)
     {
         Utilities.DebugLog("FUNCTION");
         prompts[index].SetActive(!prompts[index].activeSelf);

@@ -106,13 +106,13 @@ public abstract class Prop : Objectt
         return ConnectionPoint();
     }
 
-    public virtual void Function(Objectt callerPropID)
+    public virtual void Function(Objectt caller)
     {
     }
 
-    public virtual void Function(Objectt callerPropID, int[] values)
+    public virtual void Function(Objectt caller, int[] values)
     {
-        Function(callerPropID);
+        Function(caller);
     }
 
     public void SetSignGroupID(int id)

@@ -49,7 +49,7 @@ public class Text : Prop
         meshRenderer.enabled = displayOnStart;
     }
 
-    public override void Function(Objectt callerPropID)
+    public override void Function(Objectt caller)
     {
         meshRenderer.enabled = true;
     }

@@ -289,7 +289,7 @@ public class Trigger : Actionable
         isCompleted = true;
     }
 
-    public override void Function(Objectt callerPropID)
+    public override void Function(Objectt caller)
     {
         if(isWorldLever && actionPressed)
         {
