@@ -134,7 +134,7 @@ public class Actionable : Prop, FixedSim
         myDynamicObject.OnDestroyProp();
     }
 
-    public virtual void OnAfterRest()
+    public virtual void OnAfterReset()
     {
 
     }

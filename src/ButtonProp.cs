@@ -237,7 +237,7 @@ public class ButtonProp : Actionable
     {
         if (isWorldButton && actionPressed)
         {
-            Level.GetSignGroupCurrentLevel(signGroupID).PlayWorldAnimation1();
+            Level.GetSignGroupCurrentLevel(signGroupID).PlayWorldAnimation();
             actionPressed = false;
         }
         else if (linkProp != null && linkProp.Length > 0 && actionPressed)

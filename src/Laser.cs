@@ -132,7 +132,7 @@ public class Laser : Actionable
         }
     }
 
-    public override void OnAfterRest()
+    public override void OnAfterReset()
     {
         if (isOn)
         {

@@ -255,7 +255,7 @@ public class SignGroup : MonoBehaviour
     }
 
 
-    public void PlayWorldAnimation1()
+    public void PlayWorldAnimation()
     {
         if (worldSequence)
         {
@@ -381,7 +381,7 @@ public class SignGroup : MonoBehaviour
     {
         for (int i = 0; i < actionProps.Length; i++)
         {
-            actionProps[i].OnAfterRest();
+            actionProps[i].OnAfterReset();
         }
     }
 

@@ -295,7 +295,7 @@ public class Trigger : Actionable
         {
             //do animation for world change.
             Debug.Log("Animate it");
-            Level.GetSignGroupCurrentLevel(signGroupID).PlayWorldAnimation1();
+            Level.GetSignGroupCurrentLevel(signGroupID).PlayWorldAnimation();
         }
 
         if (linkProp.Length == 0 || linkProp[0] == null)
