@@ -85,11 +85,11 @@ public class CameraFollow : MonoBehaviour
     public static void EnableGO() { if (instance && !instance.gameObject.activeSelf) instance.gameObject.SetActive(true); }
     public static void Disable() { instance.enabled = false; }
     public static void Enable() { instance.enabled = true; }
-    public static void Activate(bool hide)
+    public static void Activate(bool activate)
     {
         if (!myCamera)
             return;
-        active = hide;
+        active = activate;
     }
 
     public static void SetFarClippingPlane(float value)

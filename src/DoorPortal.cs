@@ -40,9 +40,9 @@ public class DoorPortal : Portal
             ChangeDoorDirection(openLeft ? 1 : -1);
         }
 
-        float temp = currentSpeed;
+        float previousSpeed = currentSpeed;
         currentSpeed = GUI.HorizontalSlider(new Rect(sch * 0.12f, sch * 0.15f, sch * 0.2f, sch * 0.05f), currentSpeed, initialSpeed, maxSpeed);
-        if (currentSpeed != temp)
+        if (currentSpeed != previousSpeed)
         {
             currentSpeed = Mathf.Round(currentSpeed);
         }

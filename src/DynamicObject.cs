@@ -144,20 +144,20 @@ public class DynamicObject : MonoBehaviour
             {
                 // Bounding box stuff
                 width = myCollider[j].bounds.extents.y * 2; // collider bounds x gives us the extents (half of the size) of the collider, so the total is 2 times that
-                int hitsCount = Mathf.Max(1, (int)width * raysPerUnit);    // at least the two edge rays
+                int rayIntervals = Mathf.Max(1, (int)width * raysPerUnit);    // at least the two edge rays
                 thickness = myCollider[j].bounds.extents.x;
 
-                for (int i = 0; i < hitsCount + 1; i++)
+                for (int i = 0; i < rayIntervals + 1; i++)
                 {
                     origin = new Vector3(
                         myCollider[j].bounds.center.x,
-                        myCollider[j].bounds.center.y - width * 0.5f + i * (width / hitsCount),
+                        myCollider[j].bounds.center.y - width * 0.5f + i * (width / rayIntervals),
                         myCollider[j].bounds.center.z
                     );
 
                     if (i == 0)       // Fist ray so we add skin threshold
                         origin.y += skinThreshold;
-                    else if (i == hitsCount) // Last ray so we subtract skin threshold
+                    else if (i == rayIntervals) // Last ray so we subtract skin threshold
                         origin.y -= skinThreshold;
 
                     hitCount = Physics2D.RaycastNonAlloc(origin, new Vector2(sign, 0), hits, 1 + thickness + Mathf.Abs(velX), (int)(sign == 1 ? right : left), transform.position.z + 1, transform.position.z - 1);     // Already tested this function with list instead of array, results were slower
@@ -248,20 +248,20 @@ public class DynamicObject : MonoBehaviour
             {
                 // Bounding box stuff
                 width = myCollider[j].bounds.extents.x * 2; // collider bounds x gives us the extents (half of the size) of the collider, so the total is 2 times that
-                int hitsCount = Mathf.Max(1, (int)width * raysPerUnit);    // at least the two edge rays
+                int rayIntervals = Mathf.Max(1, (int)width * raysPerUnit);    // at least the two edge rays
                 thickness = myCollider[j].bounds.extents.y;
 
-                for (int i = 0; i < hitsCount + 1; i++)
+                for (int i = 0; i < rayIntervals + 1; i++)
                 {
                     origin = new Vector3(
-                        myCollider[j].bounds.center.x - width * 0.5f + i * (width / hitsCount),     // Increment x ray origin
+                        myCollider[j].bounds.center.x - width * 0.5f + i * (width / rayIntervals),     // Increment x ray origin
                         myCollider[j].bounds.center.y,
                         myCollider[j].bounds.center.z
                     );
 
                     if (i == 0)       // Fist ray so we add skin threshold
                         origin.x += skinThreshold;
-                    else if (i == hitsCount) // Last ray so we subtract skin threshold
+                    else if (i == rayIntervals) // Last ray so we subtract skin threshold
                         origin.x -= skinThreshold;
 
                     hitCount = Physics2D.RaycastNonAlloc(origin, new Vector2(0, sign), hits, 1 + thickness + Mathf.Abs(velY), (int)(sign == 1 ? up : down), transform.position.z + 1, transform.position.z - 1);     // Already tested this function with list instead of array, results were slower

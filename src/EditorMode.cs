@@ -211,15 +211,15 @@ public class EditorMode : MonoBehaviour {
             SelectionNode.SetTarget(null, Vector3.zero);
         } else {
             Vector3 position = Vector3.zero;
-            Vector3 add      = Vector3.zero;
+            Vector3 center   = Vector3.zero;
 
             for (int i = 0; i < instance.selectedProps.Length; i++) {
                 position += instance.selectedProps[i].transform.position;
             }
 
-            add = position / instance.selectedProps.Length;
+            center = position / instance.selectedProps.Length;
 
-            SelectionNode.SetTarget(instance.selectedProps[0].transform, add);
+            SelectionNode.SetTarget(instance.selectedProps[0].transform, center);
         }
     }
 
@@ -409,11 +409,11 @@ public class EditorMode : MonoBehaviour {
     void ObjectPlacer() {
         if (InputManager.GetMouseButtonDown(0) && Input.GetKey(KeyCode.LeftShift)) {
             Ray pointer = editCamera.ScreenPointToRay(InputManager.mousePosition);
-            RaycastHit ray;
-            if (Physics.Raycast(pointer, out ray)) {
+            RaycastHit hit;
+            if (Physics.Raycast(pointer, out hit)) {
                 selectedProps = new Prop[1];
                 selectedSignGroup = null;
-                selectedProps[0] = Level.CreatePropCurrentLevel(activeProp, new Vector3(Mathf.Round(ray.point.x), Mathf.Round(ray.point.y), 0), SignGroupsManager.GetCurrentSignGroup());
+                selectedProps[0] = Level.CreatePropCurrentLevel(activeProp, new Vector3(Mathf.Round(hit.point.x), Mathf.Round(hit.point.y), 0), SignGroupsManager.GetCurrentSignGroup());
                 selectedProps[0].SetDefaultPosition(selectedProps[0].transform.localPosition);
                 UpdateSelectionNodeTarget();
                 DynamicObject.Initialize();
@@ -462,7 +462,7 @@ public class EditorMode : MonoBehaviour {
         instance.loadedSignGroups.Clear();
     }
 
-    private GameObject CreateSnapsBackground(GameObject snapsBG, int width, int height, int depth, Material snapsTexture) {
+    private GameObject CreateSnapsBackground(GameObject snapsBG, int width, int height, int depth, Material material) {
         snapsBG = new GameObject("SnapsBackground");
 
         Mesh m = snapsBG.AddComponent<MeshFilter>().mesh;
@@ -497,7 +497,7 @@ public class EditorMode : MonoBehaviour {
         m.uv = uv;
         m.RecalculateNormals();
 
-        mr.material = snapsTexture;
+        mr.material = material;
 
         snapsBG.AddComponent<BoxCollider>();
 
@@ -530,14 +530,14 @@ public class EditorMode : MonoBehaviour {
         GUI.Label(new Rect(scw - sch * .25f, sch * .1f, sch * .25f, sch * .05f), "Copyright 2015 Fenrilia Arts LLC");
 
         // Change GameMode Button
-        GameMode gameModeString;
+        GameMode otherGameMode;
         if (GameManager.GetGameMode() == GameMode.editor) {
-            gameModeString = GameMode.play;
+            otherGameMode = GameMode.play;
         } else {
-            gameModeString = GameMode.editor;
+            otherGameMode = GameMode.editor;
         }
 
-        if (GUI.Button(new Rect(scw * .5f - sch * .1f, sch * .1f, sch * .2f, sch * .05f), gameModeString.ToString())) {
+        if (GUI.Button(new Rect(scw * .5f - sch * .1f, sch * .1f, sch * .2f, sch * .05f), otherGameMode.ToString())) {
             if (GameManager.GetGameMode() == GameMode.play) {
 
                 // Turn on the edit camera

@@ -80,9 +80,9 @@ public class GameManager : MonoBehaviour
 		{
 			if (gameMode == GameMode.play || gameMode == GameMode.editor)
 			{
-				GameObject callie = (GameObject)Instantiate (Resources.Load <GameObject> ("PlayMode"));
-				instance = callie.GetComponentInChildren <GameManager>();
-				DontDestroyOnLoad (callie);
+				GameObject playMode = (GameObject)Instantiate (Resources.Load <GameObject> ("PlayMode"));
+				instance = playMode.GetComponentInChildren <GameManager>();
+				DontDestroyOnLoad (playMode);
 				currentSession = new Session();
 				
 				if (gameMode == GameMode.play)
@@ -115,9 +115,9 @@ public class GameManager : MonoBehaviour
 	{
 		return currentGameMode;
 	}
-	public static void SetGameMode (GameMode state)
+	public static void SetGameMode (GameMode mode)
 	{
-		if (state == GameMode.editor)
+		if (mode == GameMode.editor)
 		{
 			CameraFollow.DisableGO();
 
@@ -145,7 +145,7 @@ public class GameManager : MonoBehaviour
 			Level.HideCreatedPropsGraphicCurrentLevel(false);
 			DeactivatePlayer ();
 		}
-		else if (state == GameMode.play)
+		else if (mode == GameMode.play)
 		{
 			if (currentGameMode != GameMode.initializing)
 			{
@@ -163,7 +163,7 @@ public class GameManager : MonoBehaviour
 		}
 
 
-		currentGameMode = state;
+		currentGameMode = mode;
 	}
 
 	public static GameState GetGameState ()

@@ -39,16 +39,16 @@ public class GraphicsManager : MonoBehaviour {
 
     public static List<string> GetScreenResolutionList() {
         Resolution[] resolutions = Screen.resolutions;
-        List<string> presetLevel = new List<string>(resolutions.Length);
+        List<string> resolutionNames = new List<string>(resolutions.Length);
         for (int i = 0; i < resolutions.Length; i++) {
-            presetLevel.Add(resolutions[i].width + "x" + resolutions[i].height);
+            resolutionNames.Add(resolutions[i].width + "x" + resolutions[i].height);
             if (resolutions[i].width == Screen.currentResolution.width) {
                 if (resolutions[i].height == Screen.currentResolution.height) {
                     currentScreenResolutionIndex = i;
                 } 
             }
         }
-        return presetLevel;
+        return resolutionNames;
     }
 
     public static int GetCurrentScreenResolutionIndex() {

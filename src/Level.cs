@@ -264,12 +264,12 @@ public class Level
 	/// </summary>
 	public static void UpdateActionablePropsSimCurrentLevel()
 	{
-		Level mods;
-		if (levelList.TryGetValue(currentLevel, out mods))
+		Level level;
+		if (levelList.TryGetValue(currentLevel, out level))
 		{
-			for (int i = 0; i < mods.signGroups.Length; i++)
+			for (int i = 0; i < level.signGroups.Length; i++)
 			{
-				mods.signGroups[i].UpdateSimulation();
+				level.signGroups[i].UpdateSimulation();
 			}
 		}
 	}

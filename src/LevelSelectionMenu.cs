@@ -26,10 +26,10 @@ public class LevelSelectionMenu : MonoBehaviour {
 		wPadding = Screen.width * 0.1f;
 		hPadding = Screen.height * 0.2f;
 
-		float height = levelList.Length;
-		float wide = gridWidth;
+		float levelCount = levelList.Length;
+		float columns = gridWidth;
 
-		gridHeight = Mathf.CeilToInt (height / wide);
+		gridHeight = Mathf.CeilToInt (levelCount / columns);
 	}
 
 	// Returns an empty string if nothing chosen, else returns the level file name

@@ -366,17 +366,17 @@ public class LinkPuzzle : Link
 
 	public override void SetParameters( string[] data )
 	{
-		char paramSepChar = LevelSave.propIDIdentifier;
-		if ( Utilities.IntParseFast( data[ 0 ].TrimStart( paramSepChar ) ) == -1 && 
-		     Utilities.IntParseFast( data[ 1 ].TrimStart( paramSepChar ) ) == -1 )
+		char propIDIdentifier = LevelSave.propIDIdentifier;
+		if ( Utilities.IntParseFast( data[ 0 ].TrimStart( propIDIdentifier ) ) == -1 && 
+		     Utilities.IntParseFast( data[ 1 ].TrimStart( propIDIdentifier ) ) == -1 )
 		{
 			Invoke( "DeleteUnlinked", 0f );
 		}
 
-		portalA = (Portal)Level.GetPropByPropID( GetLevel(), Utilities.IntParseFast( data[ 0 ].TrimStart( paramSepChar ) ) );
+		portalA = (Portal)Level.GetPropByPropID( GetLevel(), Utilities.IntParseFast( data[ 0 ].TrimStart( propIDIdentifier ) ) );
 
 		Utilities.DebugLog("Portal B: " + data[ 1 ]);
-		portalB = (Portal)Level.GetPropByPropID( GetLevel(), Utilities.IntParseFast( data[ 1 ].TrimStart( paramSepChar ) ) );
+		portalB = (Portal)Level.GetPropByPropID( GetLevel(), Utilities.IntParseFast( data[ 1 ].TrimStart( propIDIdentifier ) ) );
 
 		preLinks = Utilities.AddElementToArray( preLinks, this );
 		linkMode = LinkMode.preConnected;

@@ -493,8 +493,8 @@ public class Piston : Actionable
             }
             else
             {
-                float f = pistonTransform.localPosition.y + pistonHeightRadius;
-                if (f / length >= 0.5f)
+                float extension = pistonTransform.localPosition.y + pistonHeightRadius;
+                if (extension / length >= 0.5f)
                 {
                     action = Action.contract;
                 }

@@ -717,7 +717,7 @@ using System.Collections.Generic;
 
 		private Vector2 ModifyVelocity(Vector2 upcomingVel)
 		{
-			bool gr = grounded;
+			bool wasGrounded = grounded;
 
 			grounded = false;
 
@@ -1044,12 +1044,12 @@ using System.Collections.Generic;
 				newVel.x = upcomingVel.x;
 			}
 
-			if(!gr && grounded && eventHandler != null && eventHandler.ContainsKey(events.hitGround))
+			if(!wasGrounded && grounded && eventHandler != null && eventHandler.ContainsKey(events.hitGround))
 			{
 				eventHandler[events.hitGround]();
 			}
 
-			if(gr && !grounded)
+			if(wasGrounded && !grounded)
 			{
 				leftGroundTime = Time.time;
 			}

@@ -70,15 +70,15 @@ public class PlayerMoveBetween : MonoBehaviour
     [Range(-1f, 1f)]
     public float overrideHorizontal = 0f;
 
-    public static void MoveBetween(Vector3 pointA, Vector3 pointB, Portal pA, Portal pB, Vector3 dir, float mSpeed, int enterSignGroupID, string enterLevel)
+    public static void MoveBetween(Vector3 pointA, Vector3 pointB, Portal fromPortal, Portal toPortal, Vector3 dir, float mSpeed, int enterSignGroupID, string enterLevel)
     {
-        portalA = pA;
-        portalB = pB;
+        portalA = fromPortal;
+        portalB = toPortal;
 
         InitValues(pointA, pointB, enterSignGroupID, enterLevel);
 
 
-        if (pA.GetPortalMode() == Portal.PortalMode.preConnnected)
+        if (fromPortal.GetPortalMode() == Portal.PortalMode.preConnnected)
         {
             portalA.linkWorld.spline.SetControlPoint(0, portalA.linkWorld.spline.transform.InverseTransformPoint(pointA));
             portalA.linkWorld.spline.SetControlPoint(portalA.linkWorld.spline.ControlPointCount - 1, portalA.linkWorld.spline.transform.InverseTransformPoint(pointB));
@@ -102,13 +102,13 @@ public class PlayerMoveBetween : MonoBehaviour
         moveBetween = true;
     }
 
-    public static void ClimbBetween(Vector3 pointA, Vector3 pointB, Portal pA, Portal pB, Vector3 dir, float mSpeed, int enterSignGroupID, string enterLevel)
+    public static void ClimbBetween(Vector3 pointA, Vector3 pointB, Portal fromPortal, Portal toPortal, Vector3 dir, float mSpeed, int enterSignGroupID, string enterLevel)
     {
-        portalA = pA;
-        portalB = pB;
+        portalA = fromPortal;
+        portalB = toPortal;
         InitValues(pointA, pointB, enterSignGroupID, enterLevel);
 
-        if (pA.GetPortalMode() == Portal.PortalMode.preConnnected)
+        if (fromPortal.GetPortalMode() == Portal.PortalMode.preConnnected)
         {
             portalA.linkWorld.spline.SetControlPoint(0, portalA.linkWorld.spline.transform.InverseTransformPoint(pointA));
             portalA.linkWorld.spline.SetControlPoint(portalA.linkWorld.spline.ControlPointCount - 1, portalA.linkWorld.spline.transform.InverseTransformPoint(pointB));
