@@ -84,7 +84,7 @@ public class BoundsBase : Prop
 
     public override void SetParameters(string[] data)
     {
-        bounds = new Rect(0, 0, (float)Utilities.IntParseFast(data[0]), (float)Utilities.IntParseFast(data[1]));
+        bounds = new Rect(0, 0, Utilities.IntParseFast(data[0]), Utilities.IntParseFast(data[1]));
         Vector3 scale = spriteMesh.transform.localScale;
         spriteMesh.transform.localScale = new Vector3(bounds.width, bounds.height, scale.z);
         spriteMesh.transform.localPosition = new Vector3((bounds.width) * 0.5f, (bounds.height) * 0.5f, 

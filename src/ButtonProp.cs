@@ -137,8 +137,7 @@ public class ButtonProp : Actionable
             }
         }
 
-        string data = base.GetInfo() + identifier + isWorldButton + linksData.ToString();
-        return data;
+        return base.GetInfo() + identifier + isWorldButton + linksData.ToString();
     }
 
     public override void OnAfterLoad()

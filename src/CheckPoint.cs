@@ -138,9 +138,7 @@ public class CheckPoint : Prop
         }
         sgnames = sgnames.TrimEnd(identifier);
 
-        string data = base.GetInfo() + identifier + sgnames;
-
-        return data;
+        return base.GetInfo() + identifier + sgnames;
     }
 
     public override void Reset()

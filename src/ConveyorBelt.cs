@@ -75,15 +75,15 @@ public class ConveyorBelt : Prop
         mesh.transform.localScale = new Vector3(length, mscl.y, mscl.z);
         mesh.transform.localPosition = new Vector3(length * 0.5f, mpos.y, 0f);
 
-        var tempV3 = (Vector3)selectionCollider.size;
-        var tempV32 = (Vector3)selectionCollider.offset;
-        selectionCollider.size = (Vector2)new Vector3(length, tempV3.y);
-        selectionCollider.offset = (Vector2)new Vector3(length * 0.5f, tempV32.y);
+        Vector2 colliderSize = selectionCollider.size;
+        Vector2 colliderOffset = selectionCollider.offset;
+        selectionCollider.size = new Vector2(length, colliderSize.y);
+        selectionCollider.offset = new Vector2(length * 0.5f, colliderOffset.y);
 
-        tempV3 = (Vector3)boxCollider.size;
-        tempV32 = (Vector3)boxCollider.offset;
-        boxCollider.size = (Vector2)new Vector3(tempV3.x - 1 + 1 * length, tempV3.y);
-        boxCollider.offset = (Vector2)new Vector3((length * 0.5f - 0.5f), tempV32.y);
+        colliderSize = boxCollider.size;
+        colliderOffset = boxCollider.offset;
+        boxCollider.size = new Vector2(colliderSize.x - 1 + length, colliderSize.y);
+        boxCollider.offset = new Vector2(length * 0.5f - 0.5f, colliderOffset.y);
 
         endCapR.transform.localPosition = new Vector3(length + 0.1f, erpos.y, 0f);
         
@@ -96,8 +96,7 @@ public class ConveyorBelt : Prop
     public override string GetInfo()
     {
         char identifier = LevelSave.paramSepChar;
-        string data = base.GetInfo() + identifier + length + identifier + endCapL.activeSelf + identifier + endCapR.activeSelf + identifier + dirRight + identifier + force;
-        return data;
+        return base.GetInfo() + identifier + length + identifier + endCapL.activeSelf + identifier + endCapR.activeSelf + identifier + dirRight + identifier + force;
     }
 
     public override void Reset()

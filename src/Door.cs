@@ -93,8 +93,7 @@ public class Door : Actionable
     public override string GetInfo()
     {
         char identifier = LevelSave.paramSepChar;
-        string data = base.GetInfo() + identifier + openRight + identifier + openOnPlay;
-        return data;
+        return base.GetInfo() + identifier + openRight + identifier + openOnPlay;
     }
 
     public override void Function(Objectt caller)

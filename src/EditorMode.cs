@@ -719,8 +719,8 @@ public class EditorMode : MonoBehaviour {
     }
 
     private void EnableSnapsGrid(bool value) {
-        MeshRenderer snapsFrontMR = snapsSignBG.gameObject.GetComponent<MeshRenderer>();
-        MeshRenderer snapsBackMR = snapsBackgroundBG.gameObject.GetComponent<MeshRenderer>();
+        MeshRenderer snapsFrontMR = snapsSignBG.GetComponent<MeshRenderer>();
+        MeshRenderer snapsBackMR = snapsBackgroundBG.GetComponent<MeshRenderer>();
         snapsFrontMR.enabled = value;
         snapsBackMR.enabled = value;
     }
@@ -797,7 +797,7 @@ public class EditorMode : MonoBehaviour {
                 GUI.BeginGroup(new Rect(scw - sch * .5f, sch * .5f, sch * .5f, sch * .5f));
 
                 GUI.Box(new Rect(0f, 0f, sch * .5f, sch * .5f), string.Empty);
-                GUI.Label(new Rect(0f, 0f, sch * .4f, sch * .05f), selectedProps[0].name.ToString() + "   PID: " + selectedProps[0].propID.ToString());
+                GUI.Label(new Rect(0f, 0f, sch * .4f, sch * .05f), selectedProps[0].name + "   PID: " + selectedProps[0].propID.ToString());
 
                 if(GUI.Button(new Rect(sch * .3f, 0f, sch * .2f, sch * .05f), "   SGID: " + selectedProps[0].SignGroupID.ToString())) {
                     SignGroupsManager.DisplaySelectionMenu(true);

@@ -73,7 +73,7 @@ public class Elevator :  Actionable {
             return;
         }
         //if the player is too far from the sides or top or bottom of the elevator do not allow controll of the elevator other wise move up or down with player Input 
-        if (PlayerMotor.ClosestToFeetInstanceID() == bottomCollider.gameObject.GetInstanceID() || PlayerMotor.ClosetToHeadInstanceID() == topCollider.gameObject.GetInstanceID())
+        if (PlayerMotor.ClosestToFeetInstanceID() == bottomCollider.GetInstanceID() || PlayerMotor.ClosetToHeadInstanceID() == topCollider.GetInstanceID())
         {
             if (InputManager.GetAxisRaw("Vertical") > 0 && index + 1 <= (landingSpots.Length - 1))
             {
@@ -99,16 +99,15 @@ public class Elevator :  Actionable {
 
     void MoveElevator()
     {
-        if (Mathf.Approximately(craddle.localPosition.y, (float)landingSpots[index]) || dynObj.jammed)
+        if (Mathf.Approximately(craddle.localPosition.y, landingSpots[index]) || dynObj.jammed)
         {
             moveElevator = false;
             dynObj.jammed = false;
         }
         else
         {
-            float delta = Mathf.MoveTowards(craddle.localPosition.y, (float)landingSpots[index], 0.01f * moveSpeed) - craddle.localPosition.y;
-            Vector3 d = dynObj.transform.TransformDirection(new Vector3(0f, delta, 0f));
-            dynObj.Translate(d);
+            float delta = Mathf.MoveTowards(craddle.localPosition.y, landingSpots[index], 0.01f * moveSpeed) - craddle.localPosition.y;
+            dynObj.Translate(dynObj.transform.TransformDirection(new Vector3(0f, delta, 0f)));
         }
     }
 

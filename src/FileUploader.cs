@@ -19,14 +19,14 @@ public class FileUploader : MonoBehaviour {
 		{
 			using (var client = new WebClient())
 			{
-				var response = client.UploadData(url, "PUT", encodedBytes);
+				client.UploadData(url, "PUT", encodedBytes);
 			}
 
 		}
 		catch (WebException ex)
 		{
 			uploadStatus = UploadStatus.failed;
-			MessageMenu.DisplayMessage("UPLOAD FAILED with message:: " + ex.Message.ToString() + " :: Will try again later", 2);
+			MessageMenu.DisplayMessage("UPLOAD FAILED with message:: " + ex.Message + " :: Will try again later", 2);
 		}
 		
 	}

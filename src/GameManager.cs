@@ -80,7 +80,7 @@ public class GameManager : MonoBehaviour
 		{
 			if (gameMode == GameMode.play || gameMode == GameMode.editor)
 			{
-				GameObject playMode = (GameObject)Instantiate (Resources.Load <GameObject> ("PlayMode"));
+				GameObject playMode = Instantiate (Resources.Load <GameObject> ("PlayMode"));
 				instance = playMode.GetComponentInChildren <GameManager>();
 				DontDestroyOnLoad (playMode);
 				currentSession = new Session();

@@ -200,8 +200,7 @@ public class Level
 			groupNames[i] = levelList[currentLevel].signGroups[i].GroupName;
 			groupOrigins[i] = levelList[currentLevel].signGroups[i].Origin;
 		}
-		LevelObject.LevelData levelData = new LevelObject.LevelData((int)levelList[currentLevel].signColor, groupNames, groupOrigins);
-		return levelData;
+		return new LevelObject.LevelData((int)levelList[currentLevel].signColor, groupNames, groupOrigins);
 	}
 
 	public static SignGroup[] GetSignGroupsCurrentLevel()

@@ -29,8 +29,8 @@ public class PathLink : Prop
     public override void SetParameters(string[] data)
     {
         char ch = LevelSave.propIDIdentifier;
-        start = Level.GetPropByPropIDCurrentLevel(int.Parse(data[0].TrimStart(new char[] { ch })));
-        end = Level.GetPropByPropIDCurrentLevel(int.Parse(data[1].TrimStart(new char[] { ch })));
+        start = Level.GetPropByPropIDCurrentLevel(int.Parse(data[0].TrimStart(ch)));
+        end = Level.GetPropByPropIDCurrentLevel(int.Parse(data[1].TrimStart(ch)));
 
         PathNodeLineManager.AddPathLink(this);
     }

@@ -442,8 +442,7 @@ public class Piston : Actionable
     public override string GetInfo()
     {
         char ps = LevelSave.paramSepChar;
-        string moveSpeedStr = (moveSpeed * 10f).ToString();
-        return base.GetInfo() + ps + moveSpeedStr + ps + (int)startingState + ps + loopOnPlay + ps + defaultDelay / 100 + ps + 
+        return base.GetInfo() + ps + moveSpeed * 10f + ps + (int)startingState + ps + loopOnPlay + ps + defaultDelay / 100 + ps + 
             length + ps + (int)delay + ps + startingPos + ps + defaultSkipFirstDelay;
     }
 

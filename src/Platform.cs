@@ -67,7 +67,7 @@ public class Platform : Actionable
         Vector3 old = selectionCollider.size;
         Vector3 off = selectionCollider.offset;
         selectionCollider.size = new Vector3(length, old.y);
-        selectionCollider.offset = new Vector3((float)length * 0.5f, off.y);
+        selectionCollider.offset = new Vector3(length * 0.5f, off.y);
         endCapR.transform.localPosition = new Vector3(length + 0.1f, p.y);
     }
 

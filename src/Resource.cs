@@ -64,7 +64,7 @@ public static class Resource
                 Debug.LogError("No prop prefab named \"" + prefabName + "\"");
                 return null;
             }
-            prop = (GameObject)Object.Instantiate(prefab);
+            prop = Object.Instantiate(prefab);
             prefabNames[prop] = prefabName;
         }
         return prop;

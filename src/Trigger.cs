@@ -131,8 +131,7 @@ public class Trigger : Actionable
                 {
                     if (linkProp[i].GetType().IsSubclassOf(typeof(Actionable)))
                     {
-                        Actionable tempActionable = (Actionable)linkProp[i];
-                        tempActionable.ClearLink(this);
+                        ((Actionable)linkProp[i]).ClearLink(this);
 
                     }
                     linkProp = Utilities.RemoveElementByIndex(linkProp, i);
@@ -311,7 +310,7 @@ public class Trigger : Actionable
             Hands.RequestInteract(
                 Hands.InteractType.leverFlip, 
                 1F, 
-                new Hands.Callback(this.LeverCallback)); 
+                LeverCallback); 
         }
         else if(keyEffect && Hands.GetHeldPropType() == typeof(Key))
         {

@@ -84,7 +84,7 @@ public class VerticalPortal : Portal
 
     void ChangeDoorDirection(DoorFunction function)
     {
-        internals.transform.localPosition = new Vector3(
+        internals.localPosition = new Vector3(
             internals.localPosition.x, (function == DoorFunction.entrance) ? offset : -offset, internals.localPosition.z);
 
         if (function == DoorFunction.entrance)
