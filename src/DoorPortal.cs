@@ -28,13 +28,13 @@ public class DoorPortal : Portal
     public override void PropertiesGUI(float scw, float sch)
     {
 
-        exitSymbolEnabled = GUI.Toggle(new Rect(sch * triggerIgnoreWidth, sch * triggerIgnoreWidth, sch * 0.25f, sch * 0.05f), exitSymbolEnabled, "Exit Symbol");
+        exitSymbolEnabled = GUI.Toggle(new Rect(sch * 0.1f, sch * 0.1f, sch * 0.25f, sch * 0.05f), exitSymbolEnabled, "Exit Symbol");
         if (GUI.changed)
         {
             EnableExitSymbol(exitSymbolEnabled);
         }
 
-        openLeft = GUI.Toggle(new Rect(sch * triggerIgnoreWidth, sch * 0.07f, sch * 0.25f, sch * 0.05f), openLeft, "Open left");
+        openLeft = GUI.Toggle(new Rect(sch * 0.1f, sch * 0.07f, sch * 0.25f, sch * 0.05f), openLeft, "Open left");
         if (GUI.changed)
         {
             ChangeDoorDirection(openLeft ? 1 : -1);
@@ -50,7 +50,7 @@ public class DoorPortal : Portal
 
         if (!gettingLinkProp)
         {
-            if (GUI.Button(new Rect(sch * triggerIgnoreWidth, sch * doorExitThreshold, sch * 0.25f, sch * 0.05f), link ? link.name : "None"))
+            if (GUI.Button(new Rect(sch * 0.1f, sch * 0.18f, sch * 0.25f, sch * 0.05f), link ? link.name : "None"))
             {
                 gettingLinkProp = true;
                 StartCoroutine("GetPropToLink");
@@ -59,27 +59,27 @@ public class DoorPortal : Portal
 
         if (gettingLinkProp)
         {
-            if (GUI.Button(new Rect(sch * triggerIgnoreWidth, sch * doorExitThreshold, sch * 0.25f, sch * 0.05f), "..."))
+            if (GUI.Button(new Rect(sch * 0.1f, sch * 0.18f, sch * 0.25f, sch * 0.05f), "..."))
             {
                 gettingLinkProp = false;
                 StopCoroutine("GetPropToLink");
             }
         }
 
-        GUI.Label(new Rect(sch * triggerIgnoreWidth, sch * 0.24f, sch * 0.3f, sch * 0.05f), "Current Mode:  " + GetPortalMode().ToString());
-        if (GUI.Button(new Rect(sch * triggerIgnoreWidth, sch * 0.3f, sch * 0.2f, sch * 0.05f), "Normal"))
+        GUI.Label(new Rect(sch * 0.1f, sch * 0.24f, sch * 0.3f, sch * 0.05f), "Current Mode:  " + GetPortalMode().ToString());
+        if (GUI.Button(new Rect(sch * 0.1f, sch * 0.3f, sch * 0.2f, sch * 0.05f), "Normal"))
         {
             this.SetPortalMode(Portal.PortalMode.normal);
         }
         else
         {
-            if (GUI.Button(new Rect(sch * triggerIgnoreWidth, sch * 0.35f, sch * 0.2f, sch * 0.05f), "Start"))
+            if (GUI.Button(new Rect(sch * 0.1f, sch * 0.35f, sch * 0.2f, sch * 0.05f), "Start"))
             {
                 this.SetPortalMode(Portal.PortalMode.start);
             }
             else
             {
-                if (GUI.Button(new Rect(sch * triggerIgnoreWidth, sch * 0.4f, sch * 0.2f, sch * 0.05f), "End"))
+                if (GUI.Button(new Rect(sch * 0.1f, sch * 0.4f, sch * 0.2f, sch * 0.05f), "End"))
                 {
                     this.SetPortalMode(Portal.PortalMode.end);
                 }

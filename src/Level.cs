@@ -556,7 +556,7 @@ public class Level
 		SetLevelData(newLevel.name, levelObject.levelData);
 		if (setAsCurrentLevel)
 		{
-			if (newLevel.signColor == Sign.SignColor.yellow || (int)newLevel.signColor == 0)
+			if (newLevel.signColor == Sign.SignColor.yellow || newLevel.signColor == Sign.SignColor.green)
 			{
 				GameManager.SetSpriteTintMat(Color.black);
 			}

@@ -738,9 +738,9 @@ using System.Collections.Generic;
 			for(int i=0;i<3;i++)
 			{
 				//Check rays 0 - 2 (feet) for collisions and find which one is closest
-				if(rayHits[0 + i].hitSomething)
+				if(rayHits[bodyRay.feet + i].hitSomething)
 				{
-					int rayIndx = 0 + i;
+					int rayIndx = bodyRay.feet + i;
 
 					for(int j=0;j<rayHits[rayIndx].hitCount;j++)
 					{
@@ -773,29 +773,29 @@ using System.Collections.Generic;
 				}
 
 				//Check rays 6 - 8 (head) for collisions and find which one is closest
-				if(rayHits[6 + i].hitSomething)
+				if(rayHits[bodyRay.head + i].hitSomething)
 				{
-					if(closestSurIndxU == -1 || rayHits[6 + i].DisToSurUpcoming > rayHits[closestSurIndxU].DisToSurUpcoming)
+					if(closestSurIndxU == -1 || rayHits[bodyRay.head + i].DisToSurUpcoming > rayHits[closestSurIndxU].DisToSurUpcoming)
 					{
-						closestSurIndxU = 6 + i;
+						closestSurIndxU = bodyRay.head + i;
 					}
 				}
 
 				//Check rays 3 - 5 (left side) for collisions and find which one is closest
-				if(rayHits[3 + i].hitSomething)
+				if(rayHits[bodyRay.sideL + i].hitSomething)
 				{
-					if(closestSurIndxL == -1 || rayHits[3 + i].DisToSurUpcoming > rayHits[closestSurIndxL].DisToSurUpcoming)
+					if(closestSurIndxL == -1 || rayHits[bodyRay.sideL + i].DisToSurUpcoming > rayHits[closestSurIndxL].DisToSurUpcoming)
 					{
-						closestSurIndxL = 3 + i;
+						closestSurIndxL = bodyRay.sideL + i;
 					}
 				}
 					
 				//Check rays 9 - 11 (right side) for collisions and find which one is closest
-				if(rayHits[9 + i].hitSomething)
+				if(rayHits[bodyRay.sideR + i].hitSomething)
 				{
-					if(closestSurIndxR == -1 || rayHits[9 + i].DisToSurUpcoming > rayHits[closestSurIndxR].DisToSurUpcoming)
+					if(closestSurIndxR == -1 || rayHits[bodyRay.sideR + i].DisToSurUpcoming > rayHits[closestSurIndxR].DisToSurUpcoming)
 					{
-						closestSurIndxR = 9 + i;
+						closestSurIndxR = bodyRay.sideR + i;
 					}
 				}
 			}

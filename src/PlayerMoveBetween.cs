@@ -98,7 +98,7 @@ public class PlayerMoveBetween : MonoBehaviour
         }
 
         initialSpeed = 6f;
-        maxSpeed = portalA.GetPortalMode() == default(Portal.PortalMode) ? 10f : portalA.linkWorld.speed;
+        maxSpeed = portalA.GetPortalMode() == Portal.PortalMode.normal ? 10f : portalA.linkWorld.speed;
         moveBetween = true;
     }
 
@@ -125,7 +125,7 @@ public class PlayerMoveBetween : MonoBehaviour
 
 
         initialSpeed = 6f;
-        maxSpeed = portalA.GetPortalMode() == default(Portal.PortalMode) ? 10f : portalA.linkWorld.speed;
+        maxSpeed = portalA.GetPortalMode() == Portal.PortalMode.normal ? 10f : portalA.linkWorld.speed;
         climbBetween = true;
     }
 
