@@ -122,7 +122,7 @@ public class ButtonProp : Actionable
         for (int i = 0; i < linkProp.Length; i++)
         {
             int id = 0;
-            if ((linkProp.Length != 0 || linkProp[i] != null) && linkProp[i] != null)
+            if (linkProp[i] != null)
             {
                 id = linkProp[i].propID;
             }

@@ -323,7 +323,7 @@ public class CameraFollow : MonoBehaviour
         if (target && active && cameraMode == CameraMode.followingTarget)
         {
             float alpha = (target.position - offset - transform.position).magnitude / maxDis;
-            alpha = Mathf.SmoothDamp(lastFrameAlpha, alpha, ref alphaVel, 0.4f); ;
+            alpha = Mathf.SmoothDamp(lastFrameAlpha, alpha, ref alphaVel, 0.4f);
             smooth = smoothCurve.Evaluate(Mathf.Clamp01(alpha));
 
             transform.position = Vector3.SmoothDamp(transform.position, target.position - offset, ref velocity, smooth, 1000f, Time.smoothDeltaTime);

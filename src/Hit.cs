@@ -53,17 +53,17 @@ public class Hit : MonoBehaviour
 
     public bool hitSomething
     {
-        get                     { return hitCount > 0 ? true : false; }
+        get                     { return hitCount > 0; }
     }
 
     public bool IsMovingVertical
     {
-        get                     { return GetDeltaY != 0 ? true : false; }
+        get                     { return GetDeltaY != 0; }
     }
 
     public bool IsMovingDown
     {
-        get                     { return Mathf.Sign(dynamicObject[index].velocity.y) == -1 ? true : false; }
+        get                     { return Mathf.Sign(dynamicObject[index].velocity.y) == -1; }
     }
 
     /* Member Functions ************************************************************************************************************

@@ -171,7 +171,7 @@ public class Portal : Sign
         {
             base.HidePuzzleGraphics(hide);
             EnableNodeSprite(!hide);            
-            EnableNodeConnected(doorUnlocked && !hide? true : false);
+            EnableNodeConnected(doorUnlocked && !hide);
         }
     }
 

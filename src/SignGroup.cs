@@ -183,7 +183,7 @@ public class SignGroup : MonoBehaviour
         colliderLayer = "SignGroup/Collide" + colliderLayerID;
         props = new Prop[]{};
         normalPortals = new Portal[]{};
-        portals = new Portal[] { }; ;
+        portals = new Portal[] { };
         actionProps = new Actionable[] { };
         signPieces = new Sign[] { };
         bounds = new SignGroupBounds[]{};
